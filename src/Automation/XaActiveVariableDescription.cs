@@ -3,7 +3,7 @@ using System.Dynamic;
 using System.Runtime.InteropServices;
 using System.Text;
 using torneTec.Common.Automation;
-using torneTec.Common.Automation.STAInvoker;
+using static torneTec.Common.Automation.STAInvoker;
 using torneTec.Common.BasicVarDesc;
 using torneTec.Common.Types.Utilities;
 using torneTec.ProjectExperimentInternalLib5;

@@ -4,8 +4,6 @@ using torneTec.Common.UnitsAndConverters.BasicUC;
 using torneTec.CmnDSErrorServicesInterfacesLib;
 using torneTec.ToolAutomation.ControlDeskNG;
 using torneTec.ToolAutomation.ControlDeskNG.Internal;
-using torneTec.VariablesManagementLibrary.Common;
-using torneTec.VariablesManagementLibrary.GuiComponents.Common;
 using torneTec.VariablesManagementLibrary.Helpers;
 using System;
 using torneTec.Common.UnitsAndConverters.ScaleConverters;

@@ -9,8 +9,6 @@ using torneTec.Common.DSCommon.DSLibrary;
 using torneTec.ProjectExperimentInternalLib5;
 using service = torneTec.CmnDSErrorServicesInterfacesLib;
 using torneTec.VariablesManagementLibrary.Properties;
-using torneTec.VariablesManagementLibrary.GuiComponents.Common;
-using torneTec.VariablesManagementLibrary.Common;
 
 namespace torneTec.VariablesManagementLibrary.Helpers
 {

@@ -20,6 +20,18 @@ namespace torneTec.VariablesManagementLibrary
         {
         }
 
+        /// <summary>
+        /// Takes the main window, its control bars, a control bar tab for the editor and the wrapper control in the tab.
+        /// </summary>
+        /// <param name="mainWindow">The main window of the application.</param>
+        public void Configure(IXFMainWindow mainWindow)
+        {
+            this.mainWindow = mainWindow;
+            this.controlbars = mainWindow.Controlbars;
+            this.controlbarTab = this.controlbars.AddTab("Variable Description Database");
+            this.databaseEditorControlWrapper = this.controlbarTab.ClientArea;
+        }
+
         public void Show(bool visible)
         {
             if (visible)

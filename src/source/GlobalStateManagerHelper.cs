@@ -231,6 +231,20 @@ namespace torneTec.VariablesManagementLibrary.Helpers
     }
 
     /// <summary>
+    /// Sends the notification of a new sub variable description of a group variable description.
+    /// </summary>
+    /// <param name="subVariableDescription">The sub variable description.</param>
+    /// <param name="platformName">The platform name of the sub variable description.</param>
+    /// <param name="groupVariableDescription">The group variable description that holds it.</param>
+    /// <param name="niNavigatorItem">The navigator item of the sub variable description.</param>
+    public void SendGlobalNotificationNewSubVariableDescription(IVDVariableDescription subVariableDescription, string platformName, IVDVariableDescription groupVariableDescription, IDSNavigatorItem6 niNavigatorItem)
+    {
+      platformMgt.DeviceCoordinator.InsertDeviceInfo(platformName, subVariableDescription);
+      SendGlobalNotification(Convert.ToInt32(GSMExternEventKindConstants.GSMFireExtern_NewSubVariableDescription), platformName,
+                            subVariableDescription, groupVariableDescription);
+    }
+
+    /// <summary>
     /// Sends the global notification state change variable description.
     /// </summary>
     /// <param name="gsmMode">The GSM mode.</param>

@@ -6,7 +6,6 @@ using System;
 using System.Runtime.InteropServices;
 using torneTec.ProjectExperimentInternalLib5;
 using System.IO;
-using torneTec.VariablesManagementLibrary.VariableServices.VariableBrowser;
 using torneTec.CmnDSErrorServicesInterfacesLib;
 using System.Linq;
 

@@ -28,6 +28,8 @@ namespace torneTec.VariablesManagementLibrary.Helpers
 
         private int legacyFileImportEventsCookie = 0;                  
 
+        private bool projectManagerEventsAdvised = false;
+
         private IDSNavigatorItem importDataSetContainerNavigatorItem;
 
         private int ifCustomTemporaryDAtabaseImportExport = 1 << 16;        // Constant for export and import of the VDs (Project-Item-Flags)
@@ -283,6 +285,22 @@ namespace torneTec.VariablesManagementLibrary.Helpers
         #endregion
 
         #region ProjectManager / ExperimentManager
+
+        /// <summary>
+        /// Advises the project manager events, once.
+        /// </summary>
+        public void AdviseProjectManagerEvents()
+        {
+            IDSProjectManagerEvents_Event projectManagerEvents = projectManager as IDSProjectManagerEvents_Event;
+            if (!projectManagerEventsAdvised && projectManagerEvents != null)
+            {
+                projectManagerEvents.OnProjectUpdating += ProjectManagerEventsOnProjectUpdating;
+                projectManagerEvents.OnProjectUpdated += ProjectManagerEventsOnProjectUpdated;
+                projectManagerEvents.OnExperimentUpdating += ProjectManagerEventsOnExperimentUpdating;
+                projectManagerEvents.OnExperimentUpdated += ProjectManagerEventsOnExperimentUpdated;
+                projectManagerEventsAdvised = true;
+            }
+        }
 
         /// <summary>
         /// Projects the manager events on project updating.

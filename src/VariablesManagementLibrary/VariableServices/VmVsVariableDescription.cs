@@ -172,7 +172,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                     IVDVariableDescriptions subVariableDescriptions = VarDescHelper.Instance.GetSubVDVariableDescriptions(VariableDescription);
                     foreach (IVDVariableDescription subVariableDescription in subVariableDescriptions) 
                     {
-                        IDSNavigatorItem6 niSubsystem = ProjectExperimentHelper.Instance.GetNiVariableDescriptionSubsystemByVd(subVariableDescription, VariableDescription);
+                        IDSNavigatorItem6 niSubsystem = ProjectExperimentHelper.Instance.GetNiVariableDescriptionSubsystemByNi(subVariableDescription.Information.Name, niItem);
                         if (niSubsystem != null)
                         {
                             string platformName = VarDescHelper.Instance.GetPlatformName(subVariableDescription);

@@ -27,6 +27,49 @@ namespace torneTec.VariablesManagementLibrary
 
         #region IVmFileWatcher
 
+        /// <summary>
+        /// Watches the main related file of a variable description; one watcher a file holds every variable description of that file.
+        /// </summary>
+        /// <param name="variableDescription">The variable description.</param>
+        void IVmFileWatcher.Add(IVDVariableDescription variableDescription)
+        {
+            IVDRelatedFile mainRelatedFile = VarDescHelper.Instance.GetMainRelatedFile(variableDescription);
+            if (mainRelatedFile != null)
+            {
+                VariableDescriptionFileWatcher variableDescriptionFileWatcher = listVariableDescriptionFileWatcher.Find(
+                    watcher => string.Compare(watcher.FileFullPath, mainRelatedFile.FilePathName, true) == 0);
+                if (variableDescriptionFileWatcher == null)
+                {
+                    variableDescriptionFileWatcher = new VariableDescriptionFileWatcher(mainRelatedFile.FilePathName);
+                    variableDescriptionFileWatcher.OnFileChanged += variableDescriptionFileWatcher_OnFileChanged;
+                    listVariableDescriptionFileWatcher.Add(variableDescriptionFileWatcher);
+                    variableDescriptionFileWatcher.Start();
+                }
+                variableDescriptionFileWatcher.VariableDescriptions.Add(variableDescription as VariableDescription);
+            }
+        }
+
+        /// <summary>
+        /// Stops watching for a variable description; a watcher left empty is stopped.
+        /// </summary>
+        /// <param name="variableDescription">The variable description.</param>
+        void IVmFileWatcher.Remove(IVDVariableDescription variableDescription)
+        {
+            foreach (VariableDescriptionFileWatcher variableDescriptionFileWatcher in listVariableDescriptionFileWatcher)
+            {
+                if (variableDescriptionFileWatcher.VariableDescriptions[variableDescription] != null)
+                {
+                    variableDescriptionFileWatcher.VariableDescriptions.Remove(variableDescription);
+                    if (variableDescriptionFileWatcher.VariableDescriptions.Count == 0)
+                    {
+                        variableDescriptionFileWatcher.Stop();
+                        listVariableDescriptionFileWatcher.Remove(variableDescriptionFileWatcher);
+                    }
+                    break;
+                }
+            }
+        }
+
         void IVmFileWatcher.UpdateVariableDescription(IVDVariableDescription oldVariableDescription, IVDVariableDescription newVariableDescription)
         {
             foreach (VariableDescriptionFileWatcher variableDescriptionFileWatcher in listVariableDescriptionFileWatcher)

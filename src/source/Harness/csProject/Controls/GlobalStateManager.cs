@@ -5,7 +5,6 @@ namespace torneTec.GlobalStateManagerInternalLib5
 
     [ComImport]
     [Guid("4342ED1C-3FB8-47B5-B5AA-31C391E0992E")]
-    [TypeIdentifier]
     public interface _GlobalStateManager2 : _GlobalStateManager
     {
         [DispId(2)]
