@@ -94,7 +94,7 @@ namespace torneTec.Common.BasicVarDesc
                 case "VDCurveClass":
                     return new VDCurveClass(name, access, (IVDAxis)ParseVariable(fields, start + 1));
                 case "VDMapClass":
-                    return new VDMapClass(name, access, (IVDAxis)ParseVariable(fields, start + 1), (IVDAxis)ParseVariable(fields, start + 2));
+                    return new VDMapClass(name, access, (IVDAxis)ParseVariable(fields, start + 1), (IVDAxis)ParseVariable(fields, start + 3));
                 case "VDFixedAxisClass":
                     return new VDFixedAxisClass(name, access, int.Parse(fields[start + 1]));
                 case "VDSharedAxisClass":

@@ -68,7 +68,8 @@ namespace torneTec.ProjectExperimentInternalLib5
     public enum ItemFlags
     {
         VDS_IF_INVISIBLE = 0x1000,
-        VDS_IF_USESTORAGEMANAGER = 0x2000,
+        /// <summary>An item the storage manager keeps is a database item.</summary>
+        VDS_IF_USESTORAGEMANAGER = Iisflags.Database,
         VDS_IF_USETEMPLATE = 0x4000,
     }
 
