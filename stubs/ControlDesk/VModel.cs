@@ -287,9 +287,19 @@ namespace torneTec.Common.BasicVarDesc
             get { return variables; }
         }
 
+        /// <summary>Adds a variable; it and the axes of a curve or map belong to this description.</summary>
         public void AddVariable(VDVariableClass variable)
         {
             variable.VariableDescription = this;
+            IVDCurve curve = variable as IVDCurve;
+            IVDMap map = variable as IVDMap;
+            foreach (IVDAxis axis in new[] { curve?.XAxis, map?.XAxis, map?.YAxis })
+            {
+                if (axis is VDVariableClass)
+                {
+                    ((VDVariableClass)axis).VariableDescription = this;
+                }
+            }
             variables.Add(variable);
         }
 

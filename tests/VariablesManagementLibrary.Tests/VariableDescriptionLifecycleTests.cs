@@ -45,6 +45,7 @@ namespace torneTec.VariablesManagementLibrary.Tests
             NavigatorItem item = (NavigatorItem)description.NIVariableDescription;
             Assert.Same(host.VariablesManagementFolder, item.Parent);
             Assert.Equal("engine", item.DisplayName);
+            Assert.Equal(1, item.Icon);
             Assert.Same(description.VariableDescription, item.UserDataUnknown);
             Assert.True(File.Exists(Path.Combine(item.StoragePath, item.Name)));
             Assert.Contains(HostProcess.DataFile("engine.a2l"), item.InfoText);
