@@ -68,6 +68,9 @@ namespace torneTec.Common.VDDatabaseEditor
             get { return tree; }
         }
 
+        /// <summary>Whether the editor is shown in its tab.</summary>
+        public bool EditorShown { get; private set; }
+
         public void ShowDatabaseEditor()
         {
             tree.Nodes.Clear();
@@ -79,12 +82,12 @@ namespace torneTec.Common.VDDatabaseEditor
                     node.Nodes.Add(variable.UniqueName);
                 }
             }
-            Visible = true;
+            EditorShown = true;
         }
 
         public void HideDatabaseEditor()
         {
-            Visible = false;
+            EditorShown = false;
         }
 
         public void Shutdown()

@@ -7,6 +7,8 @@ using torneTec.Common.Types.Utilities;
 using torneTec.ControlDeskHost;
 using torneTec.VariablesManagementLibrary.Helpers;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace torneTec.VariablesManagementLibrary.Tests
 {
     /// <summary>

@@ -242,7 +242,7 @@ namespace torneTec.VariablesManagementLibrary
 
                 if (this.VariableDescription != null)
                 {
-                    variableDescriptionFileCreatedBy = this.variableDescriptionProperties.VariableDescriptionFileType;
+                    variableDescriptionFileCreatedBy = this.variableDescriptionProperties.VariableDescriptionFileCreatedBy;
                 }
                 return variableDescriptionFileCreatedBy;
             }
