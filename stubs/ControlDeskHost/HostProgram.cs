@@ -4,15 +4,22 @@
 // the library, and fires the project manager's events the way the host does.
 using System.Collections.Generic;
 using System.IO;
+using torneTec.Common.HelpAccess;
 using torneTec.Common.LicenseSet;
+using torneTec.Common.OptionsPages;
+using torneTec.Common.Serialization;
+using torneTec.Common.UserData;
+using torneTec.Common.VariableServicesInterfaces.FilterExpressions;
 using torneTec.Common.Types.Utilities;
 using torneTec.Common.VariableServicesInterfaces;
 using torneTec.COORDINAOTRINTERFACESLib2;
 using torneTec.GlobalStateManagerInternalLib5;
+using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.ProjectExperimentInternalLib5;
 using torneTec.VariablesManagementLibrary.Helpers;
 using torneTec.VariablesManagementLibrary.VariableServices;
 using torneTec.VOCOORDINAOTRLib;
+using torneTec.XDeskFrameLib2;
 
 namespace torneTec.ControlDeskHost
 {
@@ -28,6 +35,8 @@ namespace torneTec.ControlDeskHost
         public Dictionary<string, NavigatorItem> Platforms { get; } = new Dictionary<string, NavigatorItem>();
         public DeviceCoordinator Devices { get; private set; }
         public GlobalStateManager GlobalStateManager { get; private set; }
+        public PlatformManagementAccess PlatformManagement { get; private set; }
+        public OptionsDialog OptionsDialog { get; private set; }
         public DotNetProvider DotNetProvider { get; private set; }
         public VmVsVariableServicesManager VariableServicesManager { get; private set; }
 
@@ -47,6 +56,15 @@ namespace torneTec.ControlDeskHost
             ServiceAccess.Register<_VariableObjectCoordinator>(new VariableObjectCoordinator());
             ServiceAccess.Register<ILicenseSetFactory>(new LicenseSetFactory());
             ServiceAccess.Register<_GlobalStateManager>(host.GlobalStateManager);
+            host.PlatformManagement = new PlatformManagementAccess();
+            ServiceAccess.Register<IExperimentPlatformAccess>(host.PlatformManagement);
+            ServiceAccess.Register<IPlatformManagementAccess>(host.PlatformManagement);
+            host.OptionsDialog = new OptionsDialog();
+            ServiceAccess.Register<IOptionsPageRequest>(host.OptionsDialog);
+            ServiceAccess.Register<IDSUserDataManager>(new UserDataManager(Directory.CreateDirectory(Path.Combine(projectFolder, "UserSettings")).FullName, "default"));
+            ServiceAccess.Register<IHelpManager>(new HelpManager());
+            ServiceAccess.Register<IVsFilterManager>(new FilterManager());
+            ServiceAccess.Register<IXFApplication>(new MainApplication());
 
             host.Project = new Project(host.ProjectManager, projectFolder, projectName);
             host.ProjectManager.ActiveProject = host.Project;
@@ -92,6 +110,7 @@ namespace torneTec.ControlDeskHost
             };
             Project.AddRootItem("Device::" + platformName, platform, Experiment);
             Platforms.Add(platformName, platform);
+            PlatformManagement.AddPlatform(platformName, "PO_" + platformName);
             return Devices.AddDevice(platformName);
         }
 
@@ -113,6 +132,18 @@ namespace torneTec.ControlDeskHost
                 Flags = Iisflags.Database,
             };
             VariablesManagementFolder.AddChild(item);
+        }
+
+        /// <summary>
+        /// Hands a legacy experiment file (.cdx settings stream) to the components that advised for it,
+        /// as the host does when it creates an experiment from it.
+        /// </summary>
+        public void ImportLegacyExperiment(string cdxFile)
+        {
+            foreach (IDSLegacyFileImportEvents sink in ProjectManager.Sinks<IDSLegacyFileImportEvents>())
+            {
+                sink.ReadLegacyExperimentInformation(new SettingsStream(cdxFile));
+            }
         }
 
         public void FireProject(UpdateReason reason)
