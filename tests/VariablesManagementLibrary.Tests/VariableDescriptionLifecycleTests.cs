@@ -118,6 +118,20 @@ namespace torneTec.VariablesManagementLibrary.Tests
         }
 
         [Fact]
+        public void LoadingAProjectRelinksThePlatformItemsOfItsDescriptions()
+        {
+            HostProgram host = HostProcess.Start(HostProcess.NewFolder(), "ECU1");
+            VmVsVariableDescription description = Import(host, "engine.a2l");
+            description.AssignPlatform("ECU1");
+            NavigatorItem link = host.Platforms["ECU1"].Children.Single();
+
+            host.FireProject(UpdateReason.Load);
+
+            Assert.Equal(Iisflags.Assigned, link.LinkedFlagsMask & Iisflags.Assigned);
+            Assert.Single(link.Events.Sinks<IDSNavigatorItemEvents>());
+        }
+
+        [Fact]
         public void LoadingAProjectWhoseDatabaseCannotBeOpenedShowsMessage105AndLoadsNothing()
         {
             string folder = HostProcess.NewFolder();
