@@ -239,9 +239,19 @@ namespace torneTec.VariablesManagementLibrary.Helpers
     /// <param name="niNavigatorItem">The navigator item of the sub variable description.</param>
     public void SendGlobalNotificationNewSubVariableDescription(IVDVariableDescription subVariableDescription, string platformName, IVDVariableDescription groupVariableDescription, IDSNavigatorItem6 niNavigatorItem)
     {
+      //ApplicationImage-handling: the sub variable description uses the ECU image of its group
+      IDSNavigatorItem6 niEcuImage = ProjectExperimentHelper.Instance.GetNiEcuImage(groupVariableDescription);
+      if (niEcuImage != null)
+      {
+        _Device platform = platformMgt.GetPlatform(platformName);
+        if (platform != null)
+        {
+          platform.ECUImageFilePath = niEcuImage.StoragePath + "\\" + niEcuImage.Name;
+        }
+      }
       platformMgt.DeviceCoordinator.InsertDeviceInfo(platformName, subVariableDescription);
       SendGlobalNotification(Convert.ToInt32(GSMExternEventKindConstants.GSMFireExtern_NewSubVariableDescription), platformName,
-                            subVariableDescription, groupVariableDescription);
+                            subVariableDescription, niNavigatorItem);
     }
 
     /// <summary>
