@@ -86,7 +86,7 @@ namespace torneTec.Common.VDConverterManager
             {
                 throw new COMException("Cannot read " + fileName + ": " + e.Message);
             }
-            List<Block> modules = Parse(tokens, 0, tokens.Count).Where(b => b.Kind == "PROJECT").SelectMany(b => b.Children).Where(b => b.Kind == "MODULE").ToList();
+            List<Block> modules = Parse(tokens).Where(b => b.Kind == "PROJECT").SelectMany(b => b.Children).Where(b => b.Kind == "MODULE").ToList();
             if (modules.Count == 0)
             {
                 throw new COMException("No PROJECT with a MODULE in " + fileName);
@@ -199,47 +199,42 @@ namespace torneTec.Common.VDConverterManager
             public List<Block> Children = new List<Block>();
         }
 
-        private static List<Block> Parse(List<string> tokens, int start, int end)
+        private static List<Block> Parse(List<string> tokens)
         {
             List<Block> blocks = new List<Block>();
-            for (int i = start; i < end; i++)
+            int index = 0;
+            while (index < tokens.Count)
             {
-                if (tokens[i] == "/begin")
+                if (tokens[index] == "/begin")
                 {
-                    Block block = new Block { Kind = tokens[i + 1] };
-                    int depth = 1;
-                    int j = i + 2;
-                    int bodyStart = j;
-                    for (; j < end && depth > 0; j++)
-                    {
-                        if (tokens[j] == "/begin") depth++;
-                        if (tokens[j] == "/end") depth--;
-                    }
-                    int bodyEnd = j - 1;
-                    for (int k = bodyStart; k < bodyEnd; k++)
-                    {
-                        if (tokens[k] == "/begin")
-                        {
-                            int d = 1;
-                            int m = k + 1;
-                            for (; m < bodyEnd && d > 0; m++)
-                            {
-                                if (tokens[m] == "/begin") d++;
-                                if (tokens[m] == "/end") d--;
-                            }
-                            block.Children.AddRange(Parse(tokens, k, m + 1));
-                            k = m;
-                        }
-                        else
-                        {
-                            block.Words.Add(tokens[k]);
-                        }
-                    }
-                    blocks.Add(block);
-                    i = j;
+                    blocks.Add(ParseBlock(tokens, ref index));
+                }
+                else
+                {
+                    index++;
                 }
             }
             return blocks;
+        }
+
+        /// <summary>Reads the block that starts at index (/begin KIND ... /end KIND) and moves past it.</summary>
+        private static Block ParseBlock(List<string> tokens, ref int index)
+        {
+            Block block = new Block { Kind = tokens[index + 1] };
+            index += 2;
+            while (index < tokens.Count && tokens[index] != "/end")
+            {
+                if (tokens[index] == "/begin")
+                {
+                    block.Children.Add(ParseBlock(tokens, ref index));
+                }
+                else
+                {
+                    block.Words.Add(tokens[index++]);
+                }
+            }
+            index += 2;
+            return block;
         }
 
         private static List<string> Tokenize(string text)

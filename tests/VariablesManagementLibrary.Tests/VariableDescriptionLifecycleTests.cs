@@ -197,7 +197,6 @@ namespace torneTec.VariablesManagementLibrary.Tests
         public void PlatformCollectionsHoldTheAssignedDescriptionsAndOfferTheirAutomationObject()
         {
             HostProgram host = HostProcess.Start(HostProcess.NewFolder(), "ECU1", "Image");
-            host.Devices.QueryDeviceInterface("Image");
             ((torneTec.COORDINAOTRINTERFACESLib2.Device)host.Devices.QueryDeviceInterface("Image")).Properties["CapabilityImageBased"] = true;
             VmVsVariableDescription description = Import(host, "engine.a2l");
             description.AssignPlatform("ECU1");
