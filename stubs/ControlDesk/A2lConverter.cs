@@ -31,7 +31,7 @@ namespace torneTec.Common.VDConverterManager
 
         public IEnumerable Import(VariableDescriptions variableDescriptions, string fileName, IVDImportExportOptions options)
         {
-            VariableDescription imported = A2lConverter.Read(fileName);
+            VariableDescription imported = ((A2lConverter)options).Read(fileName);
             variableDescriptions.Add(imported);
             return new VariableDescriptionsClass { imported };
         }
@@ -75,7 +75,7 @@ namespace torneTec.Common.VDConverterManager
             KeepReadOnly = value == null || Convert.ToBoolean(value);
         }
 
-        public static VariableDescription Read(string fileName)
+        public VariableDescription Read(string fileName)
         {
             List<string> tokens;
             try
@@ -113,7 +113,7 @@ namespace torneTec.Common.VDConverterManager
             return group;
         }
 
-        private static VariableDescriptionClass ReadModule(string name, VDVariableDescriptionTypeConstants type, Block module)
+        private VariableDescriptionClass ReadModule(string name, VDVariableDescriptionTypeConstants type, Block module)
         {
             VariableDescriptionClass description = new VariableDescriptionClass(name, type);
             Dictionary<string, Block> axisPoints = module.Children.Where(b => b.Kind == "AXIS_PTS").ToDictionary(b => b.Words[0]);
@@ -128,10 +128,10 @@ namespace torneTec.Common.VDConverterManager
             return description;
         }
 
-        private static VDVariableClass ReadVariable(Block block, Dictionary<string, Block> axisPoints)
+        private VDVariableClass ReadVariable(Block block, Dictionary<string, Block> axisPoints)
         {
             string name = block.Words[0];
-            VDAccessibilityConstants access = block.Words.Contains("READ_ONLY") ? VDAccessibilityConstants.xaReadOnly : VDAccessibilityConstants.xaReadWrite;
+            VDAccessibilityConstants access = KeepReadOnly && block.Words.Contains("READ_ONLY") ? VDAccessibilityConstants.xaReadOnly : VDAccessibilityConstants.xaReadWrite;
             switch (block.Kind)
             {
                 case "MEASUREMENT":
@@ -166,7 +166,7 @@ namespace torneTec.Common.VDConverterManager
             return null;
         }
 
-        private static IVDAxis ReadAxis(string owner, Block axis, VDVariableTypeConstants type, VDAccessibilityConstants access, Dictionary<string, Block> axisPoints)
+        private IVDAxis ReadAxis(string owner, Block axis, VDVariableTypeConstants type, VDAccessibilityConstants access, Dictionary<string, Block> axisPoints)
         {
             int points = int.Parse(axis.Words[3]);
             string axisName = owner + (type == VDVariableTypeConstants.VdAxisCurveX ? ".X" : ".Y");

@@ -116,30 +116,59 @@ namespace torneTec.COORDINAOTRINTERFACESLib2
     }
 
     /// <summary>
-    /// Holds the value set on it.
+    /// Holds the value set on it; its dimensions are the sizes it was configured with, else those of its value.
     /// </summary>
-    public class ValueStore : IValueStore
+    public class ValueStore : IValueStore, IValueStoreInProc
     {
+        private readonly int[] sizes;
+
+        public ValueStore(params int[] sizes)
+        {
+            this.sizes = sizes.Length == 0 ? null : sizes;
+        }
+
         public object Value { get; set; }
+
+        public object KeyName { get; set; }
 
         public int XDimension
         {
-            get { Array array = Value as Array; return array == null ? 0 : array.GetLength(0); }
+            get { return Dimension(0); }
         }
 
         public int YDimension
         {
-            get { Array array = Value as Array; return array == null || array.Rank < 2 ? 0 : array.GetLength(1); }
+            get { return Dimension(1); }
         }
 
         public int ZDimension
         {
-            get { Array array = Value as Array; return array == null || array.Rank < 3 ? 0 : array.GetLength(2); }
+            get { return Dimension(2); }
         }
 
-        public object ValueStores
+        public object ValueStores { get; set; }
+
+        private int Dimension(int index)
         {
-            get { return null; }
+            if (sizes != null)
+            {
+                return index < sizes.Length ? sizes[index] : 0;
+            }
+            Array array = Value as Array;
+            return array == null || array.Rank <= index ? 0 : array.GetLength(index);
+        }
+    }
+
+    /// <summary>
+    /// The sub-stores of a composite value store, each under its key name.
+    /// </summary>
+    public class ValueStoreCollection : List<ValueStore>, IValueStores
+    {
+        public void Add(string keyName, IValueStore valueStore)
+        {
+            ValueStore store = (ValueStore)valueStore;
+            store.KeyName = keyName;
+            Add(store);
         }
     }
 
@@ -188,7 +217,19 @@ namespace torneTec.COORDINAOTRINTERFACESLib2
 
         public void CreateAndConfigureVS(IVDVariable variable, int count, out object valueStore, int reserve, int flags)
         {
-            valueStore = new ValueStore();
+            IVDValueBlock block = variable as IVDValueBlock;
+            IVDCurve curve = variable as IVDCurve;
+            IVDMap map = variable as IVDMap;
+            ValueStore store = block != null ? new ValueStore(block.Dimensions.Cast<int>().ToArray()) : new ValueStore();
+            if (curve != null || map != null)
+            {
+                ValueStoreCollection subStores = new ValueStoreCollection();
+                subStores.Add("FNC_VALUES", curve != null
+                    ? new ValueStore(curve.XAxis.MaximumNumberOfAxisPoints)
+                    : new ValueStore(map.XAxis.MaximumNumberOfAxisPoints, map.YAxis.MaximumNumberOfAxisPoints));
+                store.ValueStores = subStores;
+            }
+            valueStore = store;
         }
     }
 

@@ -1,5 +1,5 @@
-// Stand-in for the host program (ControlDesk): device coordinator, devices, modify handler,
-// variable objects, value stores and the licence set.
+// Stand-in for the host program (ControlDesk): the interfaces of its devices, device coordinator,
+// modify handler, value stores, variable objects and licence set, and the read/write request item.
 using System;
 using System.Collections;
 using torneTec.Common.BasicVarDesc;

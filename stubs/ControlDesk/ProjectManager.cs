@@ -346,7 +346,6 @@ namespace torneTec.ProjectExperimentInternalLib5
                 && (!setFields.Contains("Name") || string.Equals(item.Name, name, StringComparison.OrdinalIgnoreCase))
                 && (!setFields.Contains("DisplayName") || item.DisplayName == displayName)
                 && (!setFields.Contains("Flags") || (item.Flags & wantedFlags) == wantedFlags)
-                && (!setFields.Contains("Modified") || Convert.ToBoolean(item.Modified) == Convert.ToBoolean(modified))
                 && (!setFields.Contains("UserDataUnknown") || ReferenceEquals(item.UserDataUnknown, userData));
         }
 

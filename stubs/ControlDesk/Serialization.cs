@@ -93,7 +93,8 @@ namespace torneTec.Common.Serialization
             lines.Add(indent + "[" + SectionName);
             foreach (KeyValuePair<string, object> value in values)
             {
-                lines.Add(indent + " " + value.Key + "=" + Convert.ToString(value.Value, System.Globalization.CultureInfo.InvariantCulture));
+                object written = value.Value is Enum ? Convert.ToInt64(value.Value) : value.Value;
+                lines.Add(indent + " " + value.Key + "=" + Convert.ToString(written, System.Globalization.CultureInfo.InvariantCulture));
             }
             foreach (SectionTreeStorage section in subSections)
             {

@@ -1,5 +1,5 @@
-// Stand-in for the host program (ControlDesk): its service registry, error services, logging,
-// global state manager interfaces, user data, options pages, help and selection-control options.
+// Stand-in for the host program (ControlDesk): its service registry, logging, error services,
+// the settings stream interface IDSSerialize, user data, options pages, help and selection-control options.
 using System;
 using System.Collections;
 using System.Collections.Generic;

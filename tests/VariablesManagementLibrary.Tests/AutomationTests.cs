@@ -174,6 +174,11 @@ namespace torneTec.VariablesManagementLibrary.Tests
             Assert.Equal("Variable value store is not in online mode.", Assert.Throws<ServiceException>(() => idle.ValueConverted = 1.0).Message);
             ((Device)host.Devices.QueryDeviceInterface("ECU1")).State = Device.StateOnline;
             Assert.Equal("License not found.", Assert.Throws<ServiceException>(() => idle.ValueConverted = 1.0).Message);
+            IXaMatrixVariable fuel = ((IXaMapVariable)variables.Item("mFuel")).FunctionValues;
+            Assert.Equal("License not found.", Assert.Throws<ServiceException>(() => ((IXaCurveVariable)variables.Item("cIgnition")).FunctionValues.ValueConverted = new object[6]).Message);
+            Assert.Equal("License not found.", Assert.Throws<ServiceException>(() => fuel.ValueConverted = new object[8, 5]).Message);
+            Assert.Equal("Incompatible data type.", Assert.Throws<ServiceException>(() => fuel.ValueConverted = new object[5, 8]).Message);
+            Assert.Equal("License not found.", Assert.Throws<ServiceException>(() => ((IXaValueBlockVariable)variables.Item("bTrim")).ValueConverted = new object[3, 2]).Message);
             Assert.Empty(((Device)host.Devices.QueryDeviceInterface("ECU1")).Values);
         }
 

@@ -100,6 +100,17 @@ namespace torneTec.VariablesManagementLibrary.Tests
         }
 
         [Fact]
+        public void SavingAProjectWhoseOnlyDescriptionIsAnUnmodifiedGroupWritesTheDatabase()
+        {
+            HostProgram host = HostProcess.Start(HostProcess.NewFolder());
+            Import(host, "powertrain.a2l");
+
+            host.FireProject(UpdateReason.Save);
+
+            Assert.True(File.Exists(DatabaseFile(host)));
+        }
+
+        [Fact]
         public void LoadingAProjectOpensItsSavedDatabaseAndLoadsItsDescriptions()
         {
             string folder = HostProcess.NewFolder();

@@ -149,7 +149,11 @@ namespace torneTec.VariablesManagementLibrary.Automation
                 VmVsVariableDescription addedVariableDescription = addedVariables.Item(0) as VmVsVariableDescription;
                 addedVariableDescription.AssignPlatform(this.Platform);
                 addedVariableDescription.Activate();
-                addedVariable = new XaActiveVariableDescription();
+                addedVariable = new XaActiveVariableDescription()
+                {
+                    Platform = this.Platform,
+                    NIVariableDescription = addedVariableDescription.NIVariableDescription
+                };
             }
             return addedVariable;
         }

@@ -465,7 +465,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
                 props.CollectVariablesFromSubgroups = value;
 
                 var vscOptions = Helpers.VariableSelectionControlHelper.VSCGetOptionsNet();
-                vscOptions.DisplayAllVariablesInRoot = true;
+                vscOptions.DisplayAllVariablesInRoot = value;
             }
         }
 
