@@ -124,7 +124,7 @@ namespace torneTec.COORDINAOTRINTERFACESLib2
 
         public ValueStore(params int[] sizes)
         {
-            this.sizes = sizes.Length == 0 ? null : sizes;
+            this.sizes = sizes;
         }
 
         public object Value { get; set; }
@@ -150,7 +150,7 @@ namespace torneTec.COORDINAOTRINTERFACESLib2
 
         private int Dimension(int index)
         {
-            if (sizes != null)
+            if (sizes.Length > 0)
             {
                 return index < sizes.Length ? sizes[index] : 0;
             }
