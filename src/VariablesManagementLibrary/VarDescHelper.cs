@@ -294,7 +294,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
                             string variableName = vdVariableDescription.Information.Name;
 
                             IVDUserData relatedFileData = vdVariableDescription as IVDUserData;
-                            IVDRelatedFiles relatedFiles = relatedFileData as IVDRelatedFiles;
+                            IVDRelatedFiles relatedFiles = vdVariableDescription.RelatedFiles;
                             if (null != relatedFiles)
                             {
                                 foreach (IVDRelatedFile item1 in relatedFiles)

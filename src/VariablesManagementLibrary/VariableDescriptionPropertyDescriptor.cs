@@ -22,6 +22,7 @@ namespace torneTec.VariablesManagementLibrary
             : base(member)
         {
             this.metaInfo = metaInfo;
+            this.metaInformation = metaInfo as MetaInformationItem;
         }
 
         /// <summary>
@@ -34,6 +35,7 @@ namespace torneTec.VariablesManagementLibrary
             : base(member, attributes)
         {
             this.metaInfo = metaInfo;
+            this.metaInformation = metaInfo as MetaInformationItem;
         }
 
         /// <summary>

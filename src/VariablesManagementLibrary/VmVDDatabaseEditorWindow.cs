@@ -50,6 +50,7 @@ namespace torneTec.VariablesManagementLibrary
             {
                 if ((this.controlbarTab != null) && (this.controlbars != null))
                 {
+                    this.controlbars.DetachTabIdObserver(this.observerCookie);
                     this.observerCookie = 0;
                 }
 

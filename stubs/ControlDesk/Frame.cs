@@ -28,6 +28,7 @@ namespace torneTec.XDeskFrameLib2
     {
         IXFControlbarTab AddTab(string caption);
         int AttachTabIdObserver(int tabId, IXFControlbarTabEvents observer);
+        void DetachTabIdObserver(int cookie);
     }
 
     public interface IXFMainWindow

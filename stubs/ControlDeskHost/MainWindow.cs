@@ -1,6 +1,8 @@
 // Stand-in for the host program (ControlDesk): its main window, a WinForms form with control
-// bars whose tabs tell the observers attached to them when they are activated or deactivated.
+// bars whose tabs tell the observers attached to them when they are activated or deactivated,
+// until the observers detach.
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using torneTec.XDeskFrameLib2;
 
@@ -10,7 +12,7 @@ namespace torneTec.ControlDeskHost
     {
         private readonly TabControl tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly List<ControlbarTab> controlbarTabs = new List<ControlbarTab>();
-        private readonly Dictionary<int, List<IXFControlbarTabEvents>> observers = new Dictionary<int, List<IXFControlbarTabEvents>>();
+        private readonly Dictionary<int, KeyValuePair<int, IXFControlbarTabEvents>> observers = new Dictionary<int, KeyValuePair<int, IXFControlbarTabEvents>>();
         private ControlbarTab activeTab;
         private int nextCookie = 1;
 
@@ -42,12 +44,13 @@ namespace torneTec.ControlDeskHost
 
         public int AttachTabIdObserver(int tabId, IXFControlbarTabEvents observer)
         {
-            if (!observers.ContainsKey(tabId))
-            {
-                observers.Add(tabId, new List<IXFControlbarTabEvents>());
-            }
-            observers[tabId].Add(observer);
+            observers.Add(nextCookie, new KeyValuePair<int, IXFControlbarTabEvents>(tabId, observer));
             return nextCookie++;
+        }
+
+        public void DetachTabIdObserver(int cookie)
+        {
+            observers.Remove(cookie);
         }
 
         /// <summary>Selects a tab, as the user does.</summary>
@@ -65,10 +68,12 @@ namespace torneTec.ControlDeskHost
 
         private void Notify(ControlbarTab tab, EXFControlbarTabStateChange state)
         {
-            List<IXFControlbarTabEvents> tabObservers;
-            if (tab != null && observers.TryGetValue(tab.Id, out tabObservers))
+            foreach (KeyValuePair<int, IXFControlbarTabEvents> observer in observers.Values.ToList())
             {
-                tabObservers.ForEach(o => o.TabStateChanged(tab, state));
+                if (tab != null && observer.Key == tab.Id)
+                {
+                    observer.Value.TabStateChanged(tab, state);
+                }
             }
         }
     }

@@ -2,11 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using torneTec.Common.Automation.Events;
 using torneTec.ControlDeskHost;
 using torneTec.COORDINAOTRINTERFACESLib2;
 using torneTec.ProjectExperimentInternalLib5;
 using torneTec.ToolAutomation.ControlDeskNG;
+using torneTec.ValueStoreKernelLib3;
 using torneTec.VariablesManagementLibrary.Automation;
 using torneTec.VariablesManagementLibrary.Helpers;
 using torneTec.VariablesManagementLibrary.VariableServices;
@@ -180,6 +182,21 @@ namespace torneTec.VariablesManagementLibrary.Tests
             Assert.Equal("Incompatible data type.", Assert.Throws<ServiceException>(() => fuel.ValueConverted = new object[5, 8]).Message);
             Assert.Equal("License not found.", Assert.Throws<ServiceException>(() => ((IXaValueBlockVariable)variables.Item("bTrim")).ValueConverted = new object[3, 2]).Message);
             Assert.Empty(((Device)host.Devices.QueryDeviceInterface("ECU1")).Values);
+
+            XaValueBlockVariable trim = (XaValueBlockVariable)variables.Item("bTrim");
+            IValueStore store = (IValueStore)Call(trim, typeof(XaBaseVariable), "CreateAndConfigureConvertedValueStoreObject");
+            Call(trim, typeof(XaArrayBase), "CorrectInputValueDimensionsAndSetValue", store, new double[,] { { 1, 2 }, { 3, 4 }, { 5, 6 } });
+            Assert.Equal(new object[] { 1.0, 3.0, 5.0, 2.0, 4.0, 6.0 }, store.Value);
+            object[] curve = (object[])Call(variables.Item("cIgnition"), typeof(XaCurveVariable), "Convert2DArray", new double[,] { { 0, 1 }, { 5, 7 } }, new ValueStore());
+            Assert.Equal(new object[] { new object[] { 0.0, 1.0 }, new object[] { 5.0, 7.0 } }, curve);
+        }
+
+        /// <summary>
+        /// Calls a write step of a facade that the licence check keeps a value write from reaching here.
+        /// </summary>
+        private static object Call(object facade, Type declaringType, string step, params object[] arguments)
+        {
+            return declaringType.GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(facade, arguments);
         }
 
         [Fact]

@@ -56,6 +56,9 @@ namespace torneTec.VariablesManagementLibrary.Tests
             Assert.False(author.IsReadOnly);
             author.SetValue(properties, "Grace");
             Assert.Equal("Grace", information.MetaInformationList[0].Value);
+            VariableDescriptionPropertyDescriptor byMember = new VariableDescriptionPropertyDescriptor(author, new MetaInformationItem(information.MetaInformationList[0], true));
+            Assert.Equal("Grace", byMember.GetValue(properties));
+            Assert.True(byMember.IsReadOnly);
             PropertyDescriptor fileType = descriptors["VariableDescriptionFileType"];
             Assert.Equal("General Properties", fileType.Category);
             Assert.Equal("File Type", fileType.DisplayName);
@@ -117,6 +120,7 @@ namespace torneTec.VariablesManagementLibrary.Tests
                 window.Show(false);
                 Assert.Empty(tab.Page.Controls.Cast<Control>());
                 Assert.True(editor.IsDisposed);
+                main.SelectTab(main.Tabs[0]);
             }
         }
 

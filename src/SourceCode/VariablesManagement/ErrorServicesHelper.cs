@@ -130,7 +130,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
         }
         public void AddSubErrorException(System.Runtime.InteropServices.COMException exeption, bool automationEnabled = false)
         {
-            AddComErrorAsSubMessage(exeption);
+            AddComErrorAsSubMessage(exeption, automationEnabled);
         }
     }
 }

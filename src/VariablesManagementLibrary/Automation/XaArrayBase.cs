@@ -37,7 +37,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
                             }
                         case 2:
                             {
-                                var value2D = tempValue as Object[,];
+                                var value2D = tempValue;
                                 int columnCount = tempValue.GetLength(0);
                                 int rowCount = tempValue.GetLength(1);
                                 int index = 0;
@@ -61,7 +61,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
                             }
                         case 3:
                             {
-                                var value3D = tempValue as Object[, ,];
+                                var value3D = tempValue;
                                 int columnCount = tempValue.GetLength(0);
                                 int rowCount = tempValue.GetLength(1);
                                 int supplementCount = tempValue.GetLength(2);

@@ -16,6 +16,7 @@ using torneTec.VariablesManagementLibrary.Helpers;
 using torneTec.VariablesManagementLibrary.Interfaces;
 using System.Windows.Data;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 
@@ -348,6 +349,7 @@ namespace torneTec.VariablesManagementLibrary
                 {
                     MemoryStream ms = new MemoryStream();
                     BinaryFormatter bf = new BinaryFormatter();
+                    bf.Binder = new FilterExpressionBinder();
                     int length = byteStr.Length;
                     byte[] bytes = new byte[length / 2];
                     for (int i = 0; i < length; i += 2)
@@ -358,6 +360,22 @@ namespace torneTec.VariablesManagementLibrary
                     ms.Seek(0, SeekOrigin.Begin); // Reset the stream pointer to zero.
                     viewFilterExpression.FilterExpression = bf.Deserialize(ms) as IVsFilterExpression;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Binds the types of a stored combined filter to filter expressions only, and refuses any other type.
+        /// </summary>
+        private class FilterExpressionBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if ((type == null) || !typeof(IVsFilterExpression).IsAssignableFrom(type))
+                {
+                    throw new SerializationException(typeName);
+                }
+                return type;
             }
         }
 

@@ -173,7 +173,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
       if (arrayvalue != null && arrayvalue.Rank == 2)
       {
         var len = arrayvalue.Length / 2;
-        var twoArray = inputValue as Object[,];
+        var twoArray = arrayvalue;
 
         if (twoArray != null && twoArray.Length > 1)
         {
@@ -182,8 +182,8 @@ namespace torneTec.VariablesManagementLibrary.Automation
 
           for (var j = 0; j < len; j++)
           {
-            values1[j] = twoArray[0, j];
-            values2[j] = twoArray[1, j];
+            values1[j] = twoArray.GetValue(0, j);
+            values2[j] = twoArray.GetValue(1, j);
           }
 
           switch (objectLength)

@@ -345,7 +345,8 @@ namespace torneTec.VariablesManagementLibrary.Automation
             }
             catch (Exception)
             {
-                // Ignore exception.  Error reporting via 'writeResult' instead.
+                // Error reporting via 'writeResult' instead: a failed write, not a rejected value.
+                writeResult = ~(ValueOutOfRangeRejectMask | ArrayValuesNonMonotonicRejectBit);
             }
 
             deviceCalibration.ReturnPermission(ReadPermissionFlag, PermissionMagic);
