@@ -190,12 +190,12 @@ namespace torneTec.VariablesManagementLibrary.Helpers
     /// Sends global notification.
     /// </summary>
     /// <param name="notifyID">The notify ID.</param>
-    /// <param name="colevaParam1">The coleva param1.</param>
-    /// <param name="colevaParam2">The coleva param2.</param>
-    /// <param name="colevaParam3">The coleva param3.</param>
-    public void SendGlobalNotification(int notifyID, object colevaParam1, object colevaParam2, object colevaParam3)
+    /// <param name="param1">The first parameter of the notification.</param>
+    /// <param name="param2">The second parameter of the notification.</param>
+    /// <param name="param3">The third parameter of the notification.</param>
+    public void SendGlobalNotification(int notifyID, object param1, object param2, object param3)
     {
-      globalStateManagerInterface.SendGlobalNotification(notifyID, colevaParam1, colevaParam2, colevaParam3);
+      globalStateManagerInterface.SendGlobalNotification(notifyID, param1, param2, param3);
     }
 
     /// <summary>
@@ -219,8 +219,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
 
         if (platform != null)
         {
-          string temp = niEcuImage.StoragePath + "\\" + niEcuImage.Name;
-          platform.ECUImageFilePath = temp;
+          platform.ECUImageFilePath = niEcuImage.StoragePath + "\\" + niEcuImage.Name;
         }
       }
 

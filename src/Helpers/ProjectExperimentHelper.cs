@@ -32,7 +32,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
 
         private IDSNavigatorItem importDataSetContainerNavigatorItem;
 
-        private int ifCustomTemporaryDAtabaseImportExport = 1 << 16;        // Constant for export and import of the VDs (Project-Item-Flags)
+        private int ifCustomTemporaryDatabaseImportExport = 1 << 16;        // Constant for export and import of the VDs (Project-Item-Flags)
 
         private int ifCustomNOINITIALIMAGEFILE = 1 << 17;                   // Set from the Platform Management, if there are no ImageDescriptions found during the Drag & Drop Operation (Parametersets Icon)
 
@@ -316,10 +316,10 @@ namespace torneTec.VariablesManagementLibrary.Helpers
                     {
                         bool save = false;
                         IDSNavigatorItem6 vdItem = GetNiVariableDescriptions();
-                        IDSNavigatorItem binarySearchItem = Instance.ProjectManager.NewItem();
-                        binarySearchItem.Type = NavigatorItemTypes.VariableDescription;
-                        binarySearchItem.Modified = Convert.ToInt32(true);
-                        IDSNavigatorItems searchResult = vdItem.GetItems(binarySearchItem, DepType.Static, 0);
+                        IDSNavigatorItem searchItem = Instance.ProjectManager.NewItem();
+                        searchItem.Type = NavigatorItemTypes.VariableDescription;
+                        searchItem.Modified = Convert.ToInt32(true);
+                        IDSNavigatorItems searchResult = vdItem.GetItems(searchItem, DepType.Static, 0);
                         foreach (IDSNavigatorItem6 item in searchResult)
                         {
                             if (Convert.ToBoolean(item.Modified))
@@ -382,9 +382,9 @@ namespace torneTec.VariablesManagementLibrary.Helpers
 
                         foreach (IDSNavigatorItem6 vdItem2 in vdNavigatorItems)
                         {
-                            int icon = vdItem2.RootItem.Modified;
+                            int rootModified = vdItem2.RootItem.Modified;
                             vdItem2.Flags &= ~Iisflags.Assigned;
-                            vdItem2.RootItem.Modified = icon;
+                            vdItem2.RootItem.Modified = rootModified;
                             IDSNavigatorItems platformItems = vdItem2.LinkItems;
                             if (platformItems != null)
                             {
@@ -425,9 +425,9 @@ namespace torneTec.VariablesManagementLibrary.Helpers
                         IDSNavigatorItem6 vdItem = Instance.GetNiVariableDescriptions();
                         if (vdItem != null)
                         {
-                            IDSNavigatorItem6 binarySearchItem = (IDSNavigatorItem6)Instance.ProjectManager.NewItem();
-                            binarySearchItem.Type = NavigatorItemTypes.VariableDescription;
-                            IDSNavigatorItems vdItems = vdItem.GetItems(binarySearchItem, DepType.Static, 0);
+                            IDSNavigatorItem6 searchItem = (IDSNavigatorItem6)Instance.ProjectManager.NewItem();
+                            searchItem.Type = NavigatorItemTypes.VariableDescription;
+                            IDSNavigatorItems vdItems = vdItem.GetItems(searchItem, DepType.Static, 0);
                             foreach (IDSNavigatorItem6 variableDescriptionItem in vdItems)
                             {
                                 IDSNavigatorItems platformItems = variableDescriptionItem.LinkItems;
@@ -444,10 +444,10 @@ namespace torneTec.VariablesManagementLibrary.Helpers
                     {
                         bool save = false;
                         IDSNavigatorItem6 experimentItem = experiment as IDSNavigatorItem6;
-                        IDSNavigatorItem binarySearchItem = Instance.ProjectManager.NewItem();
-                        binarySearchItem.Type = NavigatorItemTypes.VariableDescription;
-                        binarySearchItem.Modified = Convert.ToInt32(true);
-                        IDSNavigatorItems searchResult = experimentItem.GetItems(binarySearchItem, DepType.Static, 0);
+                        IDSNavigatorItem searchItem = Instance.ProjectManager.NewItem();
+                        searchItem.Type = NavigatorItemTypes.VariableDescription;
+                        searchItem.Modified = Convert.ToInt32(true);
+                        IDSNavigatorItems searchResult = experimentItem.GetItems(searchItem, DepType.Static, 0);
                         foreach (IDSNavigatorItem6 item in searchResult)
                         {
                             if (Convert.ToBoolean(item.Modified))
@@ -499,7 +499,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
                                 databaseItem.ComponentName = "VariablesManagement";
                                 databaseItem.Type = NavigatorItemTypes.Iis;
                                 databaseItem.Icon = 11;
-                                databaseItem.Flags = Iisflags.Database | Iisflags.AttributesValid | ifCustomTemporaryDAtabaseImportExport;
+                                databaseItem.Flags = Iisflags.Database | Iisflags.AttributesValid | ifCustomTemporaryDatabaseImportExport;
                                 GetActiveProject().AddItem(databaseItem, linkedItem);
 
                                 if (temporaryActivated)
@@ -540,11 +540,11 @@ namespace torneTec.VariablesManagementLibrary.Helpers
                         // The experiment information will be checked inside LoadFromCdx.
                         if (!Instance.LoadFromCdx(experiment))
                         {
-                            IDSNavigatorItem6 binarySearchItem2 = (IDSNavigatorItem6)Instance.ProjectManager.NewItem();
-                            binarySearchItem2.Type = NavigatorItemTypes.VariableDescription;
-                            binarySearchItem2.ComponentName = "VariablesManagement";
-                            IDSNavigatorItems vdItems2 = experiment6.GetItems(binarySearchItem2, DepType.Static | DepType.Recursive, 0);
-                            foreach (IDSNavigatorItem6 variableDescriptionItem in vdItems2)
+                            IDSNavigatorItem6 searchItem = (IDSNavigatorItem6)Instance.ProjectManager.NewItem();
+                            searchItem.Type = NavigatorItemTypes.VariableDescription;
+                            searchItem.ComponentName = "VariablesManagement";
+                            IDSNavigatorItems vdItems = experiment6.GetItems(searchItem, DepType.Static | DepType.Recursive, 0);
+                            foreach (IDSNavigatorItem6 variableDescriptionItem in vdItems)
                             {
                                 torneTec.VariablesManagementLibrary.VariableServices.VmVsVariableDescription vd = VariablesManagementHelper.Instance.VariableDescriptions.GetByName(variableDescriptionItem.DisplayName);
                                 if ((variableDescriptionItem.Flags & Iisflags.Assigned) != 0)
@@ -691,7 +691,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
             IDSNavigatorItem navItem = Instance.ProjectManager.NewItem();
             navItem.Type = NavigatorItemTypes.VariableDescription;
             navItem.ComponentName = "VariablesManagement";
-            navItem.UserDataUnknown = variableDescription as object;
+            navItem.UserDataUnknown = variableDescription;
             IDSNavigatorItems itemArray = GetNiVariableDescriptions().GetItems(navItem, DepType.Static | DepType.Attributes | DepType.Recursive, CriteriumFlags.Instanceof);
 
             if (itemArray.Count == 1)
@@ -859,12 +859,12 @@ namespace torneTec.VariablesManagementLibrary.Helpers
                     navigatorItem.Name = System.IO.Path.GetFileName(importFullname);
                     navigatorItem.Type = NavigatorItemTypes.Unknown;
                     navigatorItem.ComponentName = "HierarchyBrowser";
-                    IDSNavigatorItem platform = experiment.GetItem(navigatorItem, DepType.Static | DepType.Parent | DepType.Recursive, 0);
+                    IDSNavigatorItem legacyFileItem = experiment.GetItem(navigatorItem, DepType.Static | DepType.Parent | DepType.Recursive, 0);
 
-                    if (platform != null)
+                    if (legacyFileItem != null)
                     {
-                        experiment.RemoveItem(platform);
-                        platform = null;
+                        experiment.RemoveItem(legacyFileItem);
+                        legacyFileItem = null;
                     }
                 }
 
@@ -883,7 +883,6 @@ namespace torneTec.VariablesManagementLibrary.Helpers
         public void AddVariableDescriptionNavigatorItemInfoText(IDSNavigatorItem6 navigatorItem, IVDVariableDescription variableDescription)
         {
             string dateString = "----.--.--. --:--";
-            string filename = string.Empty;
             IVDRelatedFile variableDescriptionFile = VarDescHelper.Instance.GetMainRelatedFile(variableDescription);
 
             if (variableDescriptionFile.FileDateSafe != null)
@@ -892,8 +891,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
                 dateString = string.Format("{0}-{1}-{2} {3}:{4}:{5} (UTC)", date.Year, date.Month, date.Day, date.Hour, date.Minute, date.Second);
             }
 
-            filename = string.Format("{0} {1} [{2}]\n", Properties.Resources.VariableDescriptionAdded, variableDescriptionFile.FilePathName, dateString);
-            navigatorItem.AppendInfoText(filename);
+            navigatorItem.AppendInfoText(string.Format("{0} {1} [{2}]\n", Properties.Resources.VariableDescriptionAdded, variableDescriptionFile.FilePathName, dateString));
         }
 
         #endregion
