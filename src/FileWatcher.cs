@@ -13,6 +13,7 @@ using torneTec.VariablesManagementLibrary.Helpers;
 using torneTec.VariablesManagementLibrary.Properties;
 using torneTec.CmnDSErrorServicesInterfacesLib;
 using torneTec.Common.Automation;
+using torneTec.VariablesManagement;
 
 namespace torneTec.VariablesManagementLibrary
 {
@@ -154,7 +155,7 @@ namespace torneTec.VariablesManagementLibrary
 
                 if (variableDescripionRelatedApplication != null)
                 {
-                    ErrorServicesHelper errorHelper = new ErrorServicesHelper(121u,
+                    ErrorServicesHelper errorHelper = new ErrorServicesHelper(Messages.IDS_I_CHANGED_VARIABLEDESCRIPTION_DETECTED,
                         DsUserErrorTypeConstant.DsInformation, DsUserInterfaceTypeConstant.DsLog, variableDescription.Information.Name);
 
                     // If a variable description is updated then the variablesmanagementapplication should automated

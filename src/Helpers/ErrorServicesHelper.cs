@@ -3,6 +3,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
     using torneTec.CmnDSErrorServicesInterfacesLib;
     using torneTec.CmnDSErrorServicesLib;
     using System;
+    using torneTec.VariablesManagement;
 
     internal class ErrorServicesHelper
     {
@@ -108,15 +109,15 @@ namespace torneTec.VariablesManagementLibrary.Helpers
         {
             if (errorInfo != null)
             {
-                ErrorServicesHelper subMessages = new ErrorServicesHelper(106, DsUserErrorTypeConstant.DsUserErrorTypeError, DsUserInterfaceTypeConstant.DsUserInterfaceTypeNone, exeption.Message);
+                ErrorServicesHelper subMessages = new ErrorServicesHelper(Messages.IDS_T_STRING, DsUserErrorTypeConstant.DsUserErrorTypeError, DsUserInterfaceTypeConstant.DsUserInterfaceTypeNone, exeption.Message);
 
                 if (automationEnabled == true)
                 {
-                    subMessages = new ErrorServicesHelper(106, DsUserErrorTypeConstant.DsUserErrorTypeError, DsUserInterfaceTypeConstant.DsUserInterfaceTypeNone, exeption.Message);
+                    subMessages = new ErrorServicesHelper(Messages.IDS_T_STRING, DsUserErrorTypeConstant.DsUserErrorTypeError, DsUserInterfaceTypeConstant.DsUserInterfaceTypeNone, exeption.Message);
                 }
                 else
                 {
-                    subMessages = new ErrorServicesHelper(106, DsUserErrorTypeConstant.DsUserErrorTypeError, DsUserInterfaceTypeConstant.DsUserInterfaceTypeBasicMsgBox, exeption.Message);
+                    subMessages = new ErrorServicesHelper(Messages.IDS_T_STRING, DsUserErrorTypeConstant.DsUserErrorTypeError, DsUserInterfaceTypeConstant.DsUserInterfaceTypeBasicMsgBox, exeption.Message);
                 }
 
                 errorInfo.SubErrors.Add(subMessages.errorInfo);

@@ -9,6 +9,7 @@ using torneTec.Common.DSCommon.DSLibrary;
 using torneTec.ProjectExperimentInternalLib5;
 using service = torneTec.CmnDSErrorServicesInterfacesLib;
 using torneTec.VariablesManagementLibrary.Properties;
+using torneTec.VariablesManagement;
 
 namespace torneTec.VariablesManagementLibrary.Helpers
 {
@@ -118,7 +119,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
             {
                 ErrorServicesHelper errorServicesHelper;
                 // Maximum 8 parameters can be passed by constructor 
-                errorServicesHelper = new ErrorServicesHelper(105u, service.DsUserErrorTypeConstant.DsUserError, service.DsUserInterfaceTypeConstant.DsUserInterfaceMsgBox, database);
+                errorServicesHelper = new ErrorServicesHelper(Messages.IDS_E_OPEN_DATABASE, service.DsUserErrorTypeConstant.DsUserError, service.DsUserInterfaceTypeConstant.DsUserInterfaceMsgBox, database);
                 errorServicesHelper.AddSubErrorException(comException, false);
                 errorServicesHelper.ShowMessage();
             }
@@ -145,7 +146,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
             {
                 ErrorServicesHelper errorServicesHelper;
                 // Maximum 8 parameters can be passed by constructor 
-                errorServicesHelper = new ErrorServicesHelper(105u, service.DsUserErrorTypeConstant.DsUserError, service.DsUserInterfaceTypeConstant.DsUserInterfaceMsgBox, Database.Information.Name);
+                errorServicesHelper = new ErrorServicesHelper(Messages.IDS_E_OPEN_DATABASE, service.DsUserErrorTypeConstant.DsUserError, service.DsUserInterfaceTypeConstant.DsUserInterfaceMsgBox, Database.Information.Name);
                 errorServicesHelper.AddSubErrorException(comException, false);
                 errorServicesHelper.ShowMessage();
             }
@@ -180,7 +181,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
         public bool IsMainVariableDescription(IVDVariableDescription variableDescription)
         {
             //When we are checking variable it should be Main or Group type VariableDescription
-            return (VDVariableDescriptionTypeConstants.VDVariableDescriptionTypeMain == variableDescription.Information.Type || VDVariableDescriptionTypeConstants.VDVariableDescriptionTypeGroup == variableDescription.Information.Type) ? true : false;
+            return (VDVariableDescriptionTypeConstants.VDVariableDescriptionTypeMain == variableDescription.Information.Type || VDVariableDescriptionTypeConstants.VDVariableDescriptionTypeGroup == variableDescription.Information.Type);
         }
 
         /// <summary>
@@ -191,7 +192,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
         public bool IsGroupVariableDescription(IVDVariableDescription variableDescription)
         {
             //When we are checking variable it should be Group VariableDescription
-            return (null != variableDescription && VDVariableDescriptionTypeConstants.VDVariableDescriptionTypeGroup == variableDescription.Information.Type) ? true : false;
+            return (null != variableDescription && VDVariableDescriptionTypeConstants.VDVariableDescriptionTypeGroup == variableDescription.Information.Type);
         }
 
         /// <summary>
@@ -281,7 +282,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
                 niVarManagementItem.ComponentName = VariableManagement;
                 niVarManagementItem.Type = 30;
 
-                IDSNavigatorItems automationItems = niVariableDesc.GetItems((IDSNavigatorItem)niVarManagementItem, 1028, 0);
+                IDSNavigatorItems automationItems = niVariableDesc.GetItems(niVarManagementItem, 1028, 0);
                 foreach (IDSNavigatorItem6 item in automationItems)
                 {
                     IDSNavigatorItem6 relatedItem = item as IDSNavigatorItem6;
@@ -291,19 +292,16 @@ namespace torneTec.VariablesManagementLibrary.Helpers
                         if (relatedItemParent != null)
                         {
                             string automationFilePath = string.Format("{0}\\{1}", relatedItem.StoragePath, relatedItem.Name);
-                            string variableName = vdVariableDescription.Information.Name;
-
                             IVDUserData relatedFileData = vdVariableDescription as IVDUserData;
                             IVDRelatedFiles relatedFiles = vdVariableDescription.RelatedFiles;
                             if (null != relatedFiles)
                             {
-                                foreach (IVDRelatedFile item1 in relatedFiles)
+                                foreach (IVDRelatedFile existingFile in relatedFiles)
                                 {
-                                    string relpath = item1.FileType;
-                                    string filename = item1.FilePathName;
+                                    string relpath = existingFile.FileType;
                                     if (string.Compare(relpath, ApplicationImageBranchRelated, true) == 0)
                                     {
-                                        item1.FilePathName = automationFilePath;
+                                        existingFile.FilePathName = automationFilePath;
                                     }
                                 }
                             }

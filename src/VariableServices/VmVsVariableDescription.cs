@@ -12,6 +12,7 @@ using torneTec.CmnDSErrorServicesInterfacesLib;
 using torneTec.Common.InterfaceDefinitions.DeviceInterfacesLib;
 using torneTec.Common.Performance;
 using torneTec.GlobalStateManagerInternalLib5;
+using torneTec.VariablesManagement;
 
 namespace torneTec.VariablesManagementLibrary.VariableServices
 {
@@ -78,7 +79,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                     }
                     catch (Exception)
                     {
-                        ErrorServicesHelper helper = new ErrorServicesHelper(31, DsUserErrorTypeConstant.dsUserErrorIgnoreRetry, DsUserInterfaceTypeConstant.dsUserInterfaceModal, sOriginalFile, sDestinationFile);
+                        ErrorServicesHelper helper = new ErrorServicesHelper(Messages.IDS_COULDNOTCOPY, DsUserErrorTypeConstant.dsUserErrorIgnoreRetry, DsUserInterfaceTypeConstant.dsUserInterfaceModal, sOriginalFile, sDestinationFile);
                         helper.ShowMessage();
                     }
                     // Make it writable
@@ -88,7 +89,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                         attribs &= ~FileAttributes.ReadOnly;
                         System.IO.File.SetAttributes(sDestinationFile, attribs);
                     }                    
-                    ErrorServicesHelper helper2 = new ErrorServicesHelper(70, DsUserErrorTypeConstant.dsUserErrorWarning, DsUserInterfaceTypeConstant.dsUserInterfaceTextMessages, sOriginalFile, sDestinationFile);
+                    ErrorServicesHelper helper2 = new ErrorServicesHelper(Messages.IDS_T_COPIEDFILE, DsUserErrorTypeConstant.dsUserErrorWarning, DsUserInterfaceTypeConstant.dsUserInterfaceTextMessages, sOriginalFile, sDestinationFile);
                     helper2.ShowMessage();
                 }
                 else

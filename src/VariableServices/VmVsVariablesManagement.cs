@@ -8,6 +8,7 @@ using torneTec.ProjectExperimentInternalLib5;
 using System.IO;
 using torneTec.CmnDSErrorServicesInterfacesLib;
 using System.Linq;
+using torneTec.VariablesManagement;
 
 namespace torneTec.VariablesManagementLibrary.VariableServices
 {
@@ -148,7 +149,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                 if (pathLength > 250)
                 {
                     // Display an error message about the too long variable description file path
-                    ErrorServicesHelper e = new ErrorServicesHelper(103u,
+                    ErrorServicesHelper e = new ErrorServicesHelper(Messages.IDS_E_SAVE_DATABASE_FILENAME_TOO_LONG,
                         DsUserErrorTypeConstant.DsUserError, DsUserInterfaceTypeConstant.DsUserMsgBox, pathLength);
                     e.ShowMessage();
                     return;
