@@ -150,10 +150,10 @@ namespace torneTec.VariablesManagementLibrary
             variableDescriptionFileWatcher.Stop();
             foreach (IVDVariableDescription variableDescription in variableDescriptionFileWatcher.VariableDescriptions)
             {
-                IVDRelatedFile variableDescripionRelatedApplication =
+                IVDRelatedFile variableDescriptionMainFile =
                     VarDescHelper.Instance.GetMainRelatedFile(variableDescription);
 
-                if (variableDescripionRelatedApplication != null)
+                if (variableDescriptionMainFile != null)
                 {
                     ErrorServicesHelper errorHelper = new ErrorServicesHelper(Messages.IDS_I_CHANGED_VARIABLEDESCRIPTION_DETECTED,
                         DsUserErrorTypeConstant.DsInformation, DsUserInterfaceTypeConstant.DsLog, variableDescription.Information.Name);
@@ -166,7 +166,7 @@ namespace torneTec.VariablesManagementLibrary
                         {
                             AutomationFlag.IsAutomated = true;
                         }
-                        if (File.Exists(variableDescripionRelatedApplication.FilePathName))
+                        if (File.Exists(variableDescriptionMainFile.FilePathName))
                         {
                             if (!GlobalStateManagerHelper.Instance.IsOnline || (GlobalStateManagerHelper.Instance.IsOnline && (forceOfflineMode == true)))
                             {
@@ -176,7 +176,7 @@ namespace torneTec.VariablesManagementLibrary
                                     reloadVarDesc = GlobalStateManagerHelper.Instance.ForceOfflineMode();
                                     if (reloadVarDesc)
                                     {
-                                        errorHelper.AddSubMessage(126u,
+                                        errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FORCE_OFFLINE_MODE_SUCCEEDED,
                                             DsUserErrorTypeConstant.DsInformation, DsUserInterfaceTypeConstant.DsLog);
                                     }
                                 }
@@ -187,7 +187,7 @@ namespace torneTec.VariablesManagementLibrary
                                     string platformName = VarDescHelper.Instance.GetPlatformName(variableDescription);
                                     if (VariableSelectionControlHelper.ReloadVariableDescriptionNet(variableDescription, platformName))
                                     {
-                                        errorHelper.AddSubMessage(128u,
+                                        errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_RELOAD_SUCCEEDED,
                                             DsUserErrorTypeConstant.DsInformation, DsUserInterfaceTypeConstant.DsLog);
 
                                         if (downloadApplicationImage)
@@ -213,12 +213,12 @@ namespace torneTec.VariablesManagementLibrary
                                                         LoadOption.DownloadSegments_DataType | LoadOption.DownloadSegments_Ecc | LoadOption.DownloadSegments_Code);
                                                     if (realTimeApplication != null)
                                                     {
-                                                        errorHelper.AddSubMessage(130u,
+                                                        errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_DOWNLOAD_SUCCEEDED,
                                                             DsUserErrorTypeConstant.DsInformation, DsUserInterfaceTypeConstant.DsLog, realTimeApplication.FullPath, realTimeApplication.Name, realTimeApplication.BuildDateTime);
                                                     }
                                                     else
                                                     {
-                                                        errorHelper.AddSubMessage(129u,
+                                                        errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_DOWNLOAD_FAILED,
                                                             DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, mainRelatedFile.FilePathName);
                                                     }
                                                 }
@@ -227,36 +227,36 @@ namespace torneTec.VariablesManagementLibrary
                                     }
                                     else
                                     {
-                                        errorHelper.AddSubMessage(127u,
+                                        errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_RELOAD_FAILED,
                                             DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog);
                                     }
                                 }
                                 else
                                 {
-                                    errorHelper.AddSubMessage(122u,
+                                    errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FAILED,
                                         DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, variableDescription.Information.Name);
 
-                                    errorHelper.AddSubMessage(124u,
+                                    errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FORCE_OFFLINE_MODE_FAILED,
                                         DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog);
                                 }
                             }
                             else
                             {
-                                errorHelper.AddSubMessage(122u,
+                                errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FAILED,
                                     DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, variableDescription.Information.Name);
 
-                                errorHelper.AddSubMessage(123u,
+                                errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FORCE_OFFLINE_MODE_NOT_POSSIBLE,
                                     DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog);
                             }
                         }
                         else
                         {
-                            errorHelper.AddSubMessage(122u,
+                            errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FAILED,
                                 DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, variableDescription.Information.Name);
 
 
-                            errorHelper.AddSubMessage(120u,
-                                DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, variableDescripionRelatedApplication.FilePathName);
+                            errorHelper.AddSubMessage(Messages.IDS_E_FILE_NOT_EXISTS,
+                                DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, variableDescriptionMainFile.FilePathName);
                         }
                     }
                     finally

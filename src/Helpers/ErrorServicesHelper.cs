@@ -105,19 +105,19 @@ namespace torneTec.VariablesManagementLibrary.Helpers
             }
         }
 
-        protected void AddComErrorAsSubMessage(System.Runtime.InteropServices.COMException exeption, bool automationEnabled = false)
+        protected void AddComErrorAsSubMessage(System.Runtime.InteropServices.COMException exception, bool automationEnabled = false)
         {
             if (errorInfo != null)
             {
-                ErrorServicesHelper subMessages = new ErrorServicesHelper(Messages.IDS_T_STRING, DsUserErrorTypeConstant.DsUserErrorTypeError, DsUserInterfaceTypeConstant.DsUserInterfaceTypeNone, exeption.Message);
+                ErrorServicesHelper subMessages;
 
                 if (automationEnabled == true)
                 {
-                    subMessages = new ErrorServicesHelper(Messages.IDS_T_STRING, DsUserErrorTypeConstant.DsUserErrorTypeError, DsUserInterfaceTypeConstant.DsUserInterfaceTypeNone, exeption.Message);
+                    subMessages = new ErrorServicesHelper(Messages.IDS_T_STRING, DsUserErrorTypeConstant.DsUserErrorTypeError, DsUserInterfaceTypeConstant.DsUserInterfaceTypeNone, exception.Message);
                 }
                 else
                 {
-                    subMessages = new ErrorServicesHelper(Messages.IDS_T_STRING, DsUserErrorTypeConstant.DsUserErrorTypeError, DsUserInterfaceTypeConstant.DsUserInterfaceTypeBasicMsgBox, exeption.Message);
+                    subMessages = new ErrorServicesHelper(Messages.IDS_T_STRING, DsUserErrorTypeConstant.DsUserErrorTypeError, DsUserInterfaceTypeConstant.DsUserInterfaceTypeBasicMsgBox, exception.Message);
                 }
 
                 errorInfo.SubErrors.Add(subMessages.errorInfo);
@@ -129,9 +129,9 @@ namespace torneTec.VariablesManagementLibrary.Helpers
             IDsUserMessageOutput outInfo = errorInfo as IDsUserMessageOutput;
             outInfo.ShowMessage();
         }
-        public void AddSubErrorException(System.Runtime.InteropServices.COMException exeption, bool automationEnabled = false)
+        public void AddSubErrorException(System.Runtime.InteropServices.COMException exception, bool automationEnabled = false)
         {
-            AddComErrorAsSubMessage(exeption, automationEnabled);
+            AddComErrorAsSubMessage(exception, automationEnabled);
         }
     }
 }
