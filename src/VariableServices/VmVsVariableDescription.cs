@@ -40,11 +40,11 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
             niVd.ComponentName = "VariablesManagement";
             niVd.DisplayName = variableDescription.Information.Name;
             niVd.Type = (int)DsProjectExperimentProjectItemTypeConstant.dsProjectExperimentVariableDescription;
-            IDSNavigatorItem filter = activeDeviceFolder.GetNextItem(niVd, 0x10000000 | 0x2000000 | 0x400 | 0x200 | 0x100, 0);
-            if (filter != null)
+            IDSNavigatorItem existingItem = activeDeviceFolder.GetNextItem(niVd, 0x10000000 | 0x2000000 | 0x400 | 0x200 | 0x100, 0);
+            if (existingItem != null)
             {   
                 //.. and initialize with data model objects of the new variable description.
-                SynchronizeVariableDescriptionInternal(filter, variableDescription);
+                SynchronizeVariableDescriptionInternal(existingItem, variableDescription);
                 return;
             }
 
@@ -210,8 +210,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                 }
                 else
                 {
-                    XaVariableDescription xavd = new XaVariableDescription(this);
-                    automationObject = xavd;
+                    automationObject = new XaVariableDescription(this);
                 }
                 return automationObject;
             }
@@ -244,7 +243,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                 }
                 NIVariableDescription.Flags |= 0x10; //active (set-only)     
                 NIVariableDescription.TextMode |= 0x4;
-                IDSNavigatorItems niLinkItemsSubsystem = (IDSNavigatorItems)NIVariableDescription.LinkItems;
+                IDSNavigatorItems niLinkItemsSubsystem = NIVariableDescription.LinkItems;
                 foreach (IDSNavigatorItem6 niItemSubsystem in niLinkItemsSubsystem)
                 {
                     niItemSubsystem.UserDataUnknown = VariableDescription; // assure link to data model object for some commands
@@ -284,13 +283,13 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                             subvd.Activate();
                         }
                         IDSNavigatorItem6 niVdSubsystem = null;
-                        IDSNavigatorItem6 niLinkSj = ProjectExperimentHelper.Instance.GetNiVariableDescriptionSubsystemByVd(subvd.Information.Name, VariableDescription);
-                        if (niLinkSj != null)
+                        IDSNavigatorItem6 niSubVariableDescription = ProjectExperimentHelper.Instance.GetNiVariableDescriptionSubsystemByVd(subvd.Information.Name, VariableDescription);
+                        if (niSubVariableDescription != null)
                         {
-                            niLinkSj.Flags |= (int)DsProjectExperimentTreeItemFlagsConstant.dsProjectExperimentTvfxActive;
-                            niLinkSj.TextMode |= 0x4;
-                            niLinkSj.UserDataUnknown = subvd; // assure link to data model object for some commands
-                            foreach (IDSNavigatorItem6 niItemSubsystem in (IDSNavigatorItems)niLinkSj.LinkItems)
+                            niSubVariableDescription.Flags |= (int)DsProjectExperimentTreeItemFlagsConstant.dsProjectExperimentTvfxActive;
+                            niSubVariableDescription.TextMode |= 0x4;
+                            niSubVariableDescription.UserDataUnknown = subvd; // assure link to data model object for some commands
+                            foreach (IDSNavigatorItem6 niItemSubsystem in niSubVariableDescription.LinkItems)
                             {
                                 niItemSubsystem.UserDataUnknown = subvd; // assure link to data model object for some commands
                                 niVdSubsystem = niItemSubsystem;
@@ -374,9 +373,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                     niVdSubsystem.LinkedFlagsMask |= 0x10; // unconditionally copy active flag to link item
 
                     // Create a new target like VariableDescription::TestVd
-                    string strItem_VariableDescription = VariableDescription.Information.Name;
-                    String strTarget = string.Format("{0}{1}", "VariableDescription::", strItem_VariableDescription);
-                    niVdSubsystem.Targets = strTarget;
+                    niVdSubsystem.Targets = string.Format("{0}{1}", "VariableDescription::", VariableDescription.Information.Name);
 
                     if (niPlatform.Scope == (int)DsGeneralScopeTypeConstant.dsGeneralScopeTypeProjectStatic)
                     {
@@ -404,8 +401,8 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                             {
                                 foreach (IVDVariableDescription subVd in subVds)
                                 {
-                                    IDSNavigatorItem niVdSubsystem1 = ProjectExperimentHelper.Instance.GetNiVariableDescriptionSubsystemByNi(subVd.Information.Name, NIVariableDescription);
-                                    IVDUserData userData = niVdSubsystem1 as IVDUserData;
+                                    IDSNavigatorItem niSubVariableDescription = ProjectExperimentHelper.Instance.GetNiVariableDescriptionSubsystemByNi(subVd.Information.Name, NIVariableDescription);
+                                    IVDUserData userData = niSubVariableDescription as IVDUserData;
 
                                     // Get platforms representing uuts referred by sub variable description
                                     foreach (object dataObject in userData.DataObjects)
@@ -420,11 +417,11 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                                             {
                                                 niVdSubsystem = ProjectExperimentHelper.Instance.ProjectManager.NewItem() as IDSNavigatorItem6;
 
-                                                niVdSubsystem.LinkedItem = niVdSubsystem1;
+                                                niVdSubsystem.LinkedItem = niSubVariableDescription;
                                                 niVdSubsystem.Flags |= (int)ProjectExperimentInternalLib5.DsProjectExperimentTreeItemFlagsConstant.dsProjectExperimentTvfxIsLinkItem;
 
                                                 // Create a new target like VariableDescription::TestVd
-                                                niVdSubsystem.Targets = string.Format("{0}{1}", "VariableDescription::", niVdSubsystem1.DisplayName);
+                                                niVdSubsystem.Targets = string.Format("{0}{1}", "VariableDescription::", niSubVariableDescription.DisplayName);
 
                                                 // Provide link to vd represented via ni item for delegation from link item to data object when calling automation interface on link item
                                                 niVdSubsystem.UserDataUnknown = subVd;
@@ -473,7 +470,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                 NIVariableDescription.RootItem.Modified = curModified; // Restore variable description status
 
                 VariableSelectionControlHelper.VSCRemoveVariableDescriptionNet(VariableDescription);
-                VariableSelectionControlHelper.RefreshVSCNeeded = true;; // Reset because of overhead, it is updated on each VSC opening or if user variables folder is changed
+                VariableSelectionControlHelper.RefreshVSCNeeded = true; // Reset because of overhead, it is updated on each VSC opening or if user variables folder is changed
 
                 VariableDescription.Deactivate();
                 VariableDescription = null;
@@ -508,7 +505,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
             {
                 NIVariableDescription.UserDataUnknown = vdVariableDescription;
 
-                IDSNavigatorItems niLinkItems = (IDSNavigatorItems)NIVariableDescription.LinkItems;
+                IDSNavigatorItems niLinkItems = NIVariableDescription.LinkItems;
                 foreach (IDSNavigatorItem niLinkVd in niLinkItems)
                 {
                     niLinkVd.UserDataUnknown = vdVariableDescription;
@@ -523,7 +520,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                         if (niVdSubsystem != null)
                         {
                             niVdSubsystem.UserDataUnknown = variableDescription;
-                            IDSNavigatorItems niVdLinkSubsystemItems = (IDSNavigatorItems)niVdSubsystem.LinkItems;
+                            IDSNavigatorItems niVdLinkSubsystemItems = niVdSubsystem.LinkItems;
                             foreach (IDSNavigatorItem niVdLinkSubsystemItem in niVdLinkSubsystemItems)
                             {
                                 niVdLinkSubsystemItem.UserDataUnknown = variableDescription;
