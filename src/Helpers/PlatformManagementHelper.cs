@@ -23,9 +23,9 @@ namespace torneTec.VariablesManagementLibrary.Helpers
             return DeviceCoordinator.QueryDeviceInterface(platformName) as _Device;
         }
 
-        public static Boolean PlatformSupportesEcuImageFiles(String platformName)
+        public static Boolean PlatformSupportsEcuImageFiles(String platformName)
         {
-            Boolean r = false;
+            Boolean supported = false;
 
             IDeviceProperties2 devProp2 = DeviceCoordinator.QueryDeviceInterface(platformName) as IDeviceProperties2;
 
@@ -36,11 +36,11 @@ namespace torneTec.VariablesManagementLibrary.Helpers
 
                 if (obj is Boolean)
                 {
-                    r = Convert.ToBoolean(obj);
+                    supported = Convert.ToBoolean(obj);
                 }
             }
 
-            return r;
+            return supported;
         }
     }
 }

@@ -24,7 +24,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                 object res = null;
                 if (!String.IsNullOrEmpty(PlatformName))
                 {
-                    if (PlatformManagementHelper.PlatformSupportesEcuImageFiles(PlatformName))
+                    if (PlatformManagementHelper.PlatformSupportsEcuImageFiles(PlatformName))
                     {
                         res = new XaImageSupportingVariableDescriptions() { Platform = PlatformName };
                     }

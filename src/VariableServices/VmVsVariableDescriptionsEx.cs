@@ -50,8 +50,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
         {
           if (!Contains(variableDescription))
           {
-            var item2 = new VmVsVariableDescription(this, variableDescription);
-            Add(item2);
+            Add(new VmVsVariableDescription(this, variableDescription));
           }
         }
       }
@@ -142,14 +141,13 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
     public override IVsVariableDescriptions Import(string fileName)
     {
       var imported = new VmVsVariableDescriptions();
-      var po = new VDConverterManagerClass();
-      var op = po.GetConverterOptions(
+      var converterManager = new VDConverterManagerClass();
+      var converterOptions = converterManager.GetConverterOptions(
         fileName,
         CMParserTypeConstants.cmGenericDefinition,
         "");
 
-      var nivds = VariableDescriptions;
-      var result = po.Import(nivds, fileName, op);
+      var result = converterManager.Import(VariableDescriptions, fileName, converterOptions);
       foreach (VariableDescription variableDescription in result)
       {
         var viewControlVd = new VmVsVariableDescription(this, variableDescription);
