@@ -46,7 +46,6 @@ namespace torneTec.VariablesManagementLibrary.Helpers
 
         public void optionsPageRequest_PageRequested(object sender, torneTec.Common.OptionsPages.PageRequestedEventArgs e)
         {
-            VariablesPropertyPage = null;
             VariablesPropertyPage = new VariablesPropertyPage();
             VariablesPropertyPage.DataContext = VariablesManagementProperties;
             e.AddPage(VariablesManagementProperties, VariablesPropertyPage);

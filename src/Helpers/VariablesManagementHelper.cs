@@ -101,13 +101,13 @@ namespace torneTec.VariablesManagementLibrary.Helpers
         {
             var usermanager = UserDataManagerHelper.Instance.UserDataManager;
             var rasterInfos = vdVariableDescription.RasterInfos;
-            RasterUserData rasterUsrDatas = UserDataManagerHelper.Instance.GetUserDataObject(typeof(RasterUserData).GUID) as RasterUserData;
-            var grpRaster = rasterUsrDatas.ListRastersGroup;
-            foreach (var list in grpRaster)
+            RasterUserData rasterUserData = UserDataManagerHelper.Instance.GetUserDataObject(typeof(RasterUserData).GUID) as RasterUserData;
+            var rasterGroups = rasterUserData.ListRastersGroup;
+            foreach (var rasterGroup in rasterGroups)
             {
-                VDRasterTypeConstants rasterType = (VDRasterTypeConstants)list.Key;
+                VDRasterTypeConstants rasterType = (VDRasterTypeConstants)rasterGroup.Key;
                 int count = 1;
-                foreach (var raster in list.Value)
+                foreach (var raster in rasterGroup.Value)
                 {
                     double rateValue = raster.Key;
                     string rateName = raster.Value;
