@@ -17,16 +17,16 @@ namespace torneTec.VariablesManagementLibrary.Automation
 
         protected void CorrectInputValueDimensionsAndSetValue(IValueStore valueStore, object value)
         {
-            Array tempValue = value as Array;
+            Array inputArray = value as Array;
 
-            if (tempValue != null)
+            if (inputArray != null)
             {
                 int valueStoreElementCount = GetElementCount(valueStore);
-                int inputValueElementCount = tempValue.Length;
+                int inputValueElementCount = inputArray.Length;
 
                 if (valueStoreElementCount == inputValueElementCount)
                 {
-                    int inputValueDimensions = tempValue.Rank;
+                    int inputValueDimensions = inputArray.Rank;
 
                     switch (inputValueDimensions)
                     {
@@ -37,9 +37,8 @@ namespace torneTec.VariablesManagementLibrary.Automation
                             }
                         case 2:
                             {
-                                var value2D = tempValue;
-                                int columnCount = tempValue.GetLength(0);
-                                int rowCount = tempValue.GetLength(1);
+                                int columnCount = inputArray.GetLength(0);
+                                int rowCount = inputArray.GetLength(1);
                                 int index = 0;
                                 Object[] valueFlat = new Object[inputValueElementCount];
 
@@ -47,10 +46,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
                                 {
                                     for (int j = 0; j < columnCount; j++)
                                     {
-                                        if (value2D != null)
-                                        {
-                                            valueFlat.SetValue(value2D.GetValue(j, i), index);
-                                        }
+                                        valueFlat.SetValue(inputArray.GetValue(j, i), index);
 
                                         index++;
                                     }
@@ -61,10 +57,9 @@ namespace torneTec.VariablesManagementLibrary.Automation
                             }
                         case 3:
                             {
-                                var value3D = tempValue;
-                                int columnCount = tempValue.GetLength(0);
-                                int rowCount = tempValue.GetLength(1);
-                                int supplementCount = tempValue.GetLength(2);
+                                int columnCount = inputArray.GetLength(0);
+                                int rowCount = inputArray.GetLength(1);
+                                int supplementCount = inputArray.GetLength(2);
                                 int index = 0;
                                 Object[] valueFlat = new Object[inputValueElementCount];
 
@@ -74,10 +69,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
                                     {
                                         for (int j = 0; j < columnCount; j++)
                                         {
-                                            if (value3D != null)
-                                            {
-                                                valueFlat.SetValue(value3D.GetValue(j, i, k), index);
-                                            }
+                                            valueFlat.SetValue(inputArray.GetValue(j, i, k), index);
 
                                             index++;
                                         }
@@ -127,7 +119,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
             if (dimensions != null)
             {
                 int inputValueDimensions = dimensions.Count;
-                var tempValue = valueStore.Value as Array;
+                var valueStoreArray = valueStore.Value as Array;
                 int valueStoreElementCount = GetElementCount(valueStore);
                 int inputValueElementCount = GetElementCount(dimensions);
 
@@ -141,7 +133,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
                     {
                         case 1:
                             {
-                                outputValue = tempValue;
+                                outputValue = valueStoreArray;
                                 break;
                             }
                         case 2:
@@ -155,9 +147,9 @@ namespace torneTec.VariablesManagementLibrary.Automation
                                 {
                                     for (int j = 0; j < columnCount; j++)
                                     {
-                                        if (tempValue != null)
+                                        if (valueStoreArray != null)
                                         {
-                                            valueArray[j, i] = tempValue.GetValue(index);
+                                            valueArray[j, i] = valueStoreArray.GetValue(index);
                                         }
 
                                         index++;
@@ -181,9 +173,9 @@ namespace torneTec.VariablesManagementLibrary.Automation
                                     {
                                         for (int j = 0; j < columnCount; j++)
                                         {
-                                            if (tempValue != null)
+                                            if (valueStoreArray != null)
                                             {
-                                                valueArray[j, i, k] = tempValue.GetValue(index);
+                                                valueArray[j, i, k] = valueStoreArray.GetValue(index);
                                             }
 
                                             index++;

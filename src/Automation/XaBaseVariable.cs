@@ -569,9 +569,9 @@ namespace torneTec.VariablesManagementLibrary.Automation
         {
             IValueStore valueStore;
             _ModifyHandler modifyHandler = ReadServices.ModifyHandler;
-            int ReserveSpaceofForStrings = 5;
+            int reserveSpaceForStrings = 5;
             object valueStoreObj;
-            modifyHandler.CreateAndConfigureVS(VarDescVariable, 1, out valueStoreObj, ReserveSpaceofForStrings, 1);
+            modifyHandler.CreateAndConfigureVS(VarDescVariable, 1, out valueStoreObj, reserveSpaceForStrings, 1);
             valueStore = valueStoreObj as IValueStore;
             if (valueStore == null)
             {
@@ -666,8 +666,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
         {
             get
             {
-                XaVariableIdentifier identifier = new XaVariableIdentifier(VarDescVariable);
-                return identifier;
+                return new XaVariableIdentifier(VarDescVariable);
             }
         }
 

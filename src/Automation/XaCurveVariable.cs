@@ -52,10 +52,10 @@ namespace torneTec.VariablesManagementLibrary.Automation
             var axis = curve.XAxis;
             if (axis != null)
             {
-              var commonAx = axis as IVDFixedAxis;
+              var fixedAx = axis as IVDFixedAxis;
               var sharedAx = axis as IVDSharedAxis;
               var stdAx = axis as IVDStandardAxis;
-              if (commonAx != null)
+              if (fixedAx != null)
               {
                 axisObject = new XaFixedAxis(VarDescVariable, axis);
               }
@@ -115,8 +115,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
       {
         if (functionValuesVector == null)
         {
-          var funcValues = new XaVectorVariable(VarDescVariable, VariablePart.FunctionValues);
-          functionValuesVector = funcValues;
+          functionValuesVector = new XaVectorVariable(VarDescVariable, VariablePart.FunctionValues);
         }
         return functionValuesVector;
       }
@@ -169,21 +168,19 @@ namespace torneTec.VariablesManagementLibrary.Automation
         objectLength = array.Length;
       }
       Object[] result = null;
-      var arrayvalue = inputValue as Array;
-      if (arrayvalue != null && arrayvalue.Rank == 2)
+      var inputArray = inputValue as Array;
+      if (inputArray != null && inputArray.Rank == 2)
       {
-        var len = arrayvalue.Length / 2;
-        var twoArray = arrayvalue;
-
-        if (twoArray != null && twoArray.Length > 1)
+        var len = inputArray.Length / 2;
+        if (inputArray.Length > 1)
         {
           var values1 = new Object[len];
           var values2 = new Object[len];
 
           for (var j = 0; j < len; j++)
           {
-            values1[j] = twoArray.GetValue(0, j);
-            values2[j] = twoArray.GetValue(1, j);
+            values1[j] = inputArray.GetValue(0, j);
+            values2[j] = inputArray.GetValue(1, j);
           }
 
           switch (objectLength)
@@ -217,7 +214,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
         if (this.m_STAInvoker.InvokeRequired)
         {
           var caller = new STAInvoker.STACallWrapper<Object>(() => ((IXaCurveVariable)this).Axis);
-          return (Object)this.m_STAInvoker.Call(caller);
+          return this.m_STAInvoker.Call(caller);
         }
 
         using (new AutomationFlag(true))
@@ -244,7 +241,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
         if (this.m_STAInvoker.InvokeRequired)
         {
           var caller = new STAInvoker.STACallWrapper<IXaVectorVariable>(() => ((IXaCurveVariable)this).FunctionValues);
-          return (IXaVectorVariable)this.m_STAInvoker.Call(caller);
+          return this.m_STAInvoker.Call(caller);
         }
 
         using (new AutomationFlag(true))
@@ -271,7 +268,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
         if (this.m_STAInvoker.InvokeRequired)
         {
           var caller = new STAInvoker.STACallWrapper<IXaVariableIdentifier>(() => ((IXaCurveVariable)this).Identifier);
-          return (IXaVariableIdentifier)this.m_STAInvoker.Call(caller);
+          return this.m_STAInvoker.Call(caller);
         }
 
         using (new AutomationFlag(true))
@@ -298,7 +295,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
         if (this.m_STAInvoker.InvokeRequired)
         {
           var caller = new STAInvoker.STACallWrapper<VariableType>(() => ((IXaCurveVariable)this).Type);
-          return (VariableType)this.m_STAInvoker.Call(caller);
+          return this.m_STAInvoker.Call(caller);
         }
 
         using (new AutomationFlag(true))
@@ -325,7 +322,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
         if (this.m_STAInvoker.InvokeRequired)
         {
           var caller = new STAInvoker.STACallWrapper<Object>(() => ((IXaCurveVariable)this).ValueSource);
-          return (Object)this.m_STAInvoker.Call(caller);
+          return this.m_STAInvoker.Call(caller);
         }
 
         using (new AutomationFlag(true))
@@ -375,7 +372,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
         if (this.m_STAInvoker.InvokeRequired)
         {
           var caller = new STAInvoker.STACallWrapper<Object>(() => ((IXaCurveVariable)this).ValueConverted);
-          return (Object)this.m_STAInvoker.Call(caller);
+          return this.m_STAInvoker.Call(caller);
         }
 
         using (new AutomationFlag(true))
@@ -425,7 +422,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
         if (this.m_STAInvoker.InvokeRequired)
         {
           var caller = new STAInvoker.STACallWrapper<Boolean>(() => ((IXaCurveVariable)this).IsWritable);
-          return (Boolean)this.m_STAInvoker.Call(caller);
+          return this.m_STAInvoker.Call(caller);
         }
 
         using (new AutomationFlag(true))
@@ -452,7 +449,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
         if (this.m_STAInvoker.InvokeRequired)
         {
           var caller = new STAInvoker.STACallWrapper<Boolean>(() => ((IXaCurveVariable)this).IsReadable);
-          return (Boolean)this.m_STAInvoker.Call(caller);
+          return this.m_STAInvoker.Call(caller);
         }
 
         using (new AutomationFlag(true))

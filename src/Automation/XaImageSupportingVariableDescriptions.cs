@@ -50,7 +50,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
         if (this.m_STAInvoker.InvokeRequired)
         {
           var caller = new STAInvoker.STACallWrapper<Int32>(() => ((IXaImageSupportingVariableDescriptions)this).Count);
-          return (Int32)this.m_STAInvoker.Call(caller);
+          return this.m_STAInvoker.Call(caller);
         }
 
         using (new AutomationFlag(true))
@@ -100,7 +100,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
       if (this.m_STAInvoker.InvokeRequired)
       {
         var caller = new STAInvoker.STACallWrapper<IEnumerator>(() => ((IXaImageSupportingVariableDescriptions)this).GetEnumerator());
-        return (IEnumerator)this.m_STAInvoker.Call(caller);
+        return this.m_STAInvoker.Call(caller);
       }
 
       using (new AutomationFlag(true))
