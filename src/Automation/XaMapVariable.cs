@@ -47,9 +47,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
             get
             {
                 IValueStore valueStoreIn = ReadConvertedValue();
-                object valueOut = CorrectOutgoingValue(valueStoreIn);
-
-                return valueOut;
+                return CorrectOutgoingValue(valueStoreIn);
             }
             set
             {
@@ -71,8 +69,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
             {
                 if (functionValuesMatrix == null)
                 {
-                    XaMatrixVariable function = new XaMatrixVariable(this.VarDescVariable);
-                    functionValuesMatrix = function;
+                    functionValuesMatrix = new XaMatrixVariable(this.VarDescVariable);
                 }
                 return functionValuesMatrix;
             }
@@ -244,10 +241,10 @@ namespace torneTec.VariablesManagementLibrary.Automation
 
         private void SetValue(ref IValueStore destinationValueStore, object inputValue)
         {
-            Array VsValue = destinationValueStore.Value as Array;
-            if (VsValue != null)
+            Array vsValue = destinationValueStore.Value as Array;
+            if (vsValue != null)
             {
-                int size = VsValue.GetLength(0);
+                int size = vsValue.GetLength(0);
 
                 Array val = inputValue as Array;
                 if (val != null)
@@ -296,8 +293,8 @@ namespace torneTec.VariablesManagementLibrary.Automation
                             object[,] functionValue = new object[gridSize, gridSize];
 
                             System.Collections.IEnumerator xyEnumerator = val.GetEnumerator();
-                            bool end = xyEnumerator.MoveNext();
-                            while (end)
+                            bool hasNext = xyEnumerator.MoveNext();
+                            while (hasNext)
                             {
                                 object current = xyEnumerator.Current;
                                 switch (yIndex)
@@ -313,13 +310,13 @@ namespace torneTec.VariablesManagementLibrary.Automation
                                         if (opArr != null)
                                         {
                                             System.Collections.IEnumerator opEnumerator = opArr.GetEnumerator();
-                                            end = opEnumerator.MoveNext();
+                                            hasNext = opEnumerator.MoveNext();
                                             int i = 0;
-                                            while (end)
+                                            while (hasNext)
                                             {
                                                 functionValue[xIndex, i] = opEnumerator.Current;
                                                 ++i;
-                                                end = opEnumerator.MoveNext();
+                                                hasNext = opEnumerator.MoveNext();
                                             }
                                         }
                                         break;
@@ -331,7 +328,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
                                     xIndex = 0;
                                     ++yIndex;
                                 }
-                                end = xyEnumerator.MoveNext();
+                                hasNext = xyEnumerator.MoveNext();
                             }
                             object[] outVal = null;
                             switch (size)
@@ -366,7 +363,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
                          MethodBase.GetCurrentMethod().Name
                          );
 
-                    return (IXaMatrixVariable)m_STAInvoker.Call(d);
+                    return m_STAInvoker.Call(d);
                 }
 
                 using (new AutomationFlag(true))
