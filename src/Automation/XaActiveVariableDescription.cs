@@ -269,9 +269,9 @@ namespace torneTec.VariablesManagementLibrary.Automation
             {
                 bool valid = false;
 
-                IDSExperiment m_project = ProjectExperimentHelper.Instance.GetActiveExperiment();
+                IDSExperiment activeExperiment = ProjectExperimentHelper.Instance.GetActiveExperiment();
 
-                if(m_project != null)
+                if(activeExperiment != null)
                 {
                     IDSNavigatorItem6 platformItem = ProjectExperimentHelper.Instance.GetNiPlatform(Platform);
                     if (platformItem != null && NIVariableDescription != null)

@@ -208,19 +208,19 @@ namespace torneTec.VariablesManagementLibrary.Automation
 
             IXaMatrixVariable internalObject = this as IXaMatrixVariable;
 
-            System.Array valuearray = value as System.Array;
-            if (valuearray != null)
+            System.Array valueArray = value as System.Array;
+            if (valueArray != null)
             {
-                switch (valuearray.Rank)
+                switch (valueArray.Rank)
                 {
                     case 1:
-                        if (valuearray.GetLength(0) != (internalObject as IXaMatrixVariableInternal).Size.X *
+                        if (valueArray.GetLength(0) != (internalObject as IXaMatrixVariableInternal).Size.X *
                     (internalObject as IXaMatrixVariableInternal).Size.Y)
                             throw new ServiceException(Resources.ToolautomationErrorWrongDataType);
                         break;
                     case 2:
-                        if (valuearray.GetLength(0) != (internalObject as IXaMatrixVariableInternal).Size.X ||
-                        valuearray.GetLength(1) != (internalObject as IXaMatrixVariableInternal).Size.Y)
+                        if (valueArray.GetLength(0) != (internalObject as IXaMatrixVariableInternal).Size.X ||
+                        valueArray.GetLength(1) != (internalObject as IXaMatrixVariableInternal).Size.Y)
                             throw new ServiceException(Resources.ToolautomationErrorWrongDataType);
                         break;
                     default:

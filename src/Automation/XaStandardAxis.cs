@@ -190,8 +190,8 @@ namespace torneTec.VariablesManagementLibrary.Automation
         // sanity checks
         EnsureIsReadable();
 
-        var originaltValueStore = ReadConvertedValue();
-        var currentValueStore = GetAxisValueStore(originaltValueStore);
+        var originalValueStore = ReadConvertedValue();
+        var currentValueStore = GetAxisValueStore(originalValueStore);
 
         object returnValue = currentValueStore.Value;
 
@@ -204,17 +204,17 @@ namespace torneTec.VariablesManagementLibrary.Automation
         // sanity checks
         EnsureIsWritable();
 
-        var originaltValueStore = CreateAndConfigureConvertedValueStoreObject();
+        var originalValueStore = CreateAndConfigureConvertedValueStoreObject();
         try
         {
-          RemoveUnusedSubValueStoresAndSetValue(originaltValueStore, value);
+          RemoveUnusedSubValueStoresAndSetValue(originalValueStore, value);
         }
         catch (Exception)
         {     
           throw new Helpers.ServiceException(torneTec.VariablesManagementLibrary.Properties.Resources.ToolautomationErrorWrongDataType);
         }
 
-        WriteConvertedValue(originaltValueStore);
+        WriteConvertedValue(originalValueStore);
       }
     }
 
@@ -229,8 +229,8 @@ namespace torneTec.VariablesManagementLibrary.Automation
         // sanity checks
         EnsureIsReadable();
 
-        var originaltValueStore = ReadSourceValue();
-        var currentValueStore = GetAxisValueStore(originaltValueStore);
+        var originalValueStore = ReadSourceValue();
+        var currentValueStore = GetAxisValueStore(originalValueStore);
 
         object returnValue = currentValueStore.Value;
 
@@ -243,16 +243,16 @@ namespace torneTec.VariablesManagementLibrary.Automation
         // sanity checks
         EnsureIsWritable();
 
-        var originaltValueStore = CreateAndConfigureSourceValueStoreObject();
+        var originalValueStore = CreateAndConfigureSourceValueStoreObject();
         try
         {
-           RemoveUnusedSubValueStoresAndSetValue(originaltValueStore, value);
+           RemoveUnusedSubValueStoresAndSetValue(originalValueStore, value);
         }
         catch (Exception)
         {
           throw new Helpers.ServiceException(torneTec.VariablesManagementLibrary.Properties.Resources.ToolautomationErrorWrongDataType);
         }       
-        WriteSourceValue(originaltValueStore);
+        WriteSourceValue(originalValueStore);
       }
     }
 

@@ -145,8 +145,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
                 {
                     if (IsValid)
                     {
-                        torneTec.ToolAutomation.ControlDeskNG.Internal.IXaVariableIdentifierInternal reval = ((torneTec.ToolAutomation.ControlDeskNG.Internal.IXaVariableBaseInternal)this).Identifier;
-                        return (torneTec.ToolAutomation.ControlDeskNG.IXaVariableIdentifier)reval;
+                        return (torneTec.ToolAutomation.ControlDeskNG.IXaVariableIdentifier)((torneTec.ToolAutomation.ControlDeskNG.Internal.IXaVariableBaseInternal)this).Identifier;
                     }
                     else   // Object is invalid (stale).
                         throw new System.Runtime.InteropServices.COMException("Object is invalid.");

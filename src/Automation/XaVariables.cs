@@ -158,7 +158,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
       {
          get
          {
-            bool isvalid = false;
+            bool isValid = false;
             if (VDVariables != null)
             {
                if (VDVariables.Count > 0)
@@ -166,15 +166,15 @@ namespace torneTec.VariablesManagementLibrary.Automation
                   IVDVariable variable = VDVariables.Item(0);
                   if (variable != null && variable.VariableDescription != null)
                   {
-                     isvalid = true;
+                     isValid = true;
                   }
                }
                else
                {
-                  isvalid = true;
+                  isValid = true;
                }
             }
-            return isvalid;
+            return isValid;
          }
       }
 

@@ -64,8 +64,8 @@ namespace torneTec.VariablesManagementLibrary.Automation
                         throw new InvalidOperationException();
                     }
 
-                    IVDVariable ivdvariable = CollectionEnumerator.Current as IVDVariable;
-                    return VariablesManagementLibrary.Automation.XaVariables.CreateVariableFacade(ivdvariable);
+                    IVDVariable vdVariable = CollectionEnumerator.Current as IVDVariable;
+                    return VariablesManagementLibrary.Automation.XaVariables.CreateVariableFacade(vdVariable);
                 }
             }
         }

@@ -199,10 +199,10 @@ namespace torneTec.VariablesManagementLibrary.Automation
                         }
                         break;
                     case VariablePart.YAxis:
-                        IVDMap mapYYAxis = VarDescVariable as IVDMap;
-                        if (mapYYAxis != null)
+                        IVDMap mapYAxis = VarDescVariable as IVDMap;
+                        if (mapYAxis != null)
                         {
-                            r = mapYYAxis.YAxis.MaximumNumberOfAxisPoints;
+                            r = mapYAxis.YAxis.MaximumNumberOfAxisPoints;
                         }
                         break;
                     case VariablePart.FunctionValues:
