@@ -122,7 +122,7 @@ namespace torneTec.VariablesManagementLibrary
         {
             SectionTreeStorage propertySection = new SectionTreeStorage("VariablesManagement");
             propertySection.Deserialize(stream);
-            SectionTreeStorage sectionTreeStorageProperties = (SectionTreeStorage)(propertySection.FindSection("Properties"));
+            SectionTreeStorage sectionTreeStorageProperties = propertySection.FindSection("Properties");
             if (sectionTreeStorageProperties != null)
             {
                 IDsVSCOptions vscOptions = torneTec.VariablesManagementLibrary.Helpers.VariableSelectionControlHelper.VSCGetOptionsNet();
@@ -385,7 +385,6 @@ namespace torneTec.VariablesManagementLibrary
             foreach (IVDConverterInformation converter in (IVDConverterInformations)
                      VarDescHelper.Instance.ConverterManager.ConverterInformations)
             {
-                String name = converter.Name;
                 String converterExtensionWithpoint = "." + converter.FileExtension;
                 IVDImportExportOptions options = VarDescHelper.Instance.ConverterManager.GetConverterOptions
                     (converterExtensionWithpoint, converter.Type, "");
