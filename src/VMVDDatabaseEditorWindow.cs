@@ -43,7 +43,7 @@ namespace torneTec.VariablesManagementLibrary
 
                 if ((this.controlbarTab != null) && (this.controlbars != null))
                 {
-                    this.observerCookie = this.controlbars.AttachTabIdObserver(this.controlbarTab.Id, (IXFControlbarTabEvents)this);
+                    this.observerCookie = this.controlbars.AttachTabIdObserver(this.controlbarTab.Id, this);
                 }
             }
             else

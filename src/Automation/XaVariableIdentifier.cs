@@ -165,11 +165,11 @@ namespace torneTec.VariablesManagementLibrary.Automation
 
                     foreach (object element in dataObjects)
                     {
-                        var varDevice = element as IVDDeviceInfo;
+                        var deviceInfo = element as IVDDeviceInfo;
 
-                        if (varDevice != null)
+                        if (deviceInfo != null)
                         {
-                            returnValue = varDevice.Name;
+                            returnValue = deviceInfo.Name;
 
                             break;
                         }

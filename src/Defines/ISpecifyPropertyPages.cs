@@ -4,7 +4,7 @@ namespace torneTec.VariablesManagementLibrary.Defines
 
     [ComImport]
     [Guid("B196B28B-BAB4-101A-B69C-00AA00341D07")]
-    [InterfaceType((short)1)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface ISpecifyPropertyPages
     {
         void GetPages(ref CAUUID pages);
