@@ -209,10 +209,10 @@ namespace torneTec.VariablesManagementLibrary.Automation
         {
             get
             {
-                _Application3 xfapp = ServiceAccess.GetService<IXFApplication>() as _Application3;
-                if (xfapp != null)
+                _Application3 application = ServiceAccess.GetService<IXFApplication>() as _Application3;
+                if (application != null)
                 {
-                    _Components components = xfapp.Components;
+                    _Components components = application.Components;
                 }
 
                 return null;
@@ -256,8 +256,6 @@ namespace torneTec.VariablesManagementLibrary.Automation
         
         public override bool TryGetMember(GetMemberBinder binder, out object result)
         {
-            string name = binder.Name.ToLower();
-
             result = null;
 
             return false;

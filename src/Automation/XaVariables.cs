@@ -60,8 +60,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
       /// </summary>
       public IEnumerator GetEnumerator()
       {
-         var enumerator = new XaVariablesEnumerator(VDVariables);
-         return enumerator;
+         return new XaVariablesEnumerator(VDVariables);
       }
 
       /// <summary>

@@ -653,8 +653,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
         /// </summary>
         public ToolAutomation.ControlDeskNG.IXaVariableDescription GetXaVariableDescriptionByNavigatorItem(ProjectExperimentInternalLib5.IDSNavigatorItem variableDescription)
         {
-            ToolAutomation.ControlDeskNG.IXaVariableDescription description = null;
-            return description;
+            return null;
         }
         #endregion
     }
