@@ -39,7 +39,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
 
         bool IXaVariableDescriptionInternal.Active
         {
-            get { return System.Convert.ToBoolean(NiVariableDescription.Flags & 16); }
+            get { return System.Convert.ToBoolean(NiVariableDescription.Flags & (int)DsProjectExperimentTreeItemFlagsConstant.dsProjectExperimentTvfxActive); }
         }
 
         string IXaVariableDescriptionInternal.FullName

@@ -241,7 +241,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                     // Do nothing
                     return;
                 }
-                NIVariableDescription.Flags |= 0x10; //active (set-only)     
+                NIVariableDescription.Flags |= (int)DsProjectExperimentTreeItemFlagsConstant.dsProjectExperimentTvfxActive; //active (set-only)     
                 NIVariableDescription.TextMode |= 0x4;
                 IDSNavigatorItems niLinkItemsSubsystem = NIVariableDescription.LinkItems;
                 foreach (IDSNavigatorItem6 niItemSubsystem in niLinkItemsSubsystem)
@@ -370,7 +370,7 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                     }
 
                     niVdSubsystem.ExtendedFlags |= 0x1; // always force toggled state to dirty
-                    niVdSubsystem.LinkedFlagsMask |= 0x10; // unconditionally copy active flag to link item
+                    niVdSubsystem.LinkedFlagsMask |= (int)DsProjectExperimentTreeItemFlagsConstant.dsProjectExperimentTvfxActive; // unconditionally copy active flag to link item
 
                     // Create a new target like VariableDescription::TestVd
                     niVdSubsystem.Targets = string.Format("{0}{1}", "VariableDescription::", VariableDescription.Information.Name);
