@@ -286,21 +286,21 @@ namespace torneTec.VariablesManagementLibrary.Automation
       }
 
       IValueStore matchingValueStore = null;
-      IValueStores ValueStores = valueStore.ValueStores as IValueStores;
-      if (ValueStores != null)
+      IValueStores valueStores = valueStore.ValueStores as IValueStores;
+      if (valueStores != null)
       {
-        foreach (object Item in ValueStores)
+        foreach (object item in valueStores)
         {
-          IValueStore CurrentValueStore = Item as IValueStore;
-          IValueStoreInProc CurrentValueStoreInProc = Item as IValueStoreInProc;
-          if (CurrentValueStore != null && CurrentValueStoreInProc != null)
+          IValueStore currentValueStore = item as IValueStore;
+          IValueStoreInProc currentValueStoreInProc = item as IValueStoreInProc;
+          if (currentValueStore != null && currentValueStoreInProc != null)
           {
-            string currentKeyName = CurrentValueStoreInProc.KeyName as string;
+            string currentKeyName = currentValueStoreInProc.KeyName as string;
             if (currentKeyName != null)
             {
               if (string.CompareOrdinal(currentKeyName, xaAxisTypeString) == 0)
               {
-                matchingValueStore = CurrentValueStore;
+                matchingValueStore = currentValueStore;
                 break;
               }
             }
@@ -338,21 +338,21 @@ namespace torneTec.VariablesManagementLibrary.Automation
 
       
       IValueStore matchingValueStore = null;
-      IValueStores ValueStores = valueStore.ValueStores as IValueStores;
-      if (ValueStores != null)
+      IValueStores valueStores = valueStore.ValueStores as IValueStores;
+      if (valueStores != null)
       {
-        foreach (object Item in ValueStores)
+        foreach (object item in valueStores)
         {
-          IValueStore CurrentValueStore = Item as IValueStore;
-          IValueStoreInProc CurrentValueStoreInProc = Item as IValueStoreInProc;
-          if (CurrentValueStore != null && CurrentValueStoreInProc != null)
+          IValueStore currentValueStore = item as IValueStore;
+          IValueStoreInProc currentValueStoreInProc = item as IValueStoreInProc;
+          if (currentValueStore != null && currentValueStoreInProc != null)
           {
-            string currentKeyName = CurrentValueStoreInProc.KeyName as string;
+            string currentKeyName = currentValueStoreInProc.KeyName as string;
             if (currentKeyName != null)
             {
               if (string.CompareOrdinal(currentKeyName, xaAxisTypeString) == 0)
               {
-                matchingValueStore = CurrentValueStore;
+                matchingValueStore = currentValueStore;
                 break;
               }
             }
@@ -362,9 +362,9 @@ namespace torneTec.VariablesManagementLibrary.Automation
         {
           matchingValueStore.Value = value;
 
-          ValueStores.Clear();
+          valueStores.Clear();
 
-          ValueStores.Add(xaAxisTypeString, matchingValueStore);
+          valueStores.Add(xaAxisTypeString, matchingValueStore);
         }
       }
     }
