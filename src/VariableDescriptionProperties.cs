@@ -291,14 +291,14 @@ namespace torneTec.VariablesManagementLibrary
         {
             get
             {
-                string epromIdentifier = string.Empty;
+                string epromIdentifierAddress = string.Empty;
 
                 if (VariableDescription != null)
                 {
-                    epromIdentifier = VariableDescription.Information.EPROMIdentifierAddressSafe as string;
+                    epromIdentifierAddress = VariableDescription.Information.EPROMIdentifierAddressSafe as string;
                 }
 
-                return epromIdentifier;
+                return epromIdentifierAddress;
             }
             set
             {
