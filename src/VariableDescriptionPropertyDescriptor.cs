@@ -12,7 +12,7 @@ namespace torneTec.VariablesManagementLibrary
         private string metaInformationName;
         private MetaInformationItem metaInformation;
 
-        #region Construtors
+        #region Constructors
         /// <summary>
         /// Initializes a new instance of the <see cref="VariableDescriptionPropertyDescriptor"/> class.
         /// </summary>
@@ -52,9 +52,9 @@ namespace torneTec.VariablesManagementLibrary
             this.metaInformationName = name;
         }
 
-        #endregion Construtors
+        #endregion Constructors
 
-        #region 
+        #region PropertyDescriptor members
 
         /// <summary>
         /// Indicates whether resetting the metaInfo on this property is a valid operation, and changes the value of the component.
