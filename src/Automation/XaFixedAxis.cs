@@ -52,7 +52,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
 
                 if (VarDescAxis != null)
                 {
-                    switch ((VDVariableTypeConstants) VarDescAxis.Type)
+                    switch (VarDescAxis.Type)
                     {
                         case VDVariableTypeConstants.VAR_COMMON_AXIS:
                             value = ArrayItem(0, value);
@@ -85,7 +85,7 @@ namespace torneTec.VariablesManagementLibrary.Automation
 
                 if (VarDescAxis != null)
                 {
-                    switch ((VDVariableTypeConstants) VarDescAxis.Type)
+                    switch (VarDescAxis.Type)
                     {
                         case VDVariableTypeConstants.VAR_COMMON_AXIS:
                             value = ArrayItem(0, value);
