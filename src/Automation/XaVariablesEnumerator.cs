@@ -25,10 +25,10 @@ namespace torneTec.VariablesManagementLibrary.Automation
         /// <summary>
         /// Initializes a new instance of XaVariablesEnumerator.
         /// </summary>
-        /// <param name="ivdvariablesCollection">Original Variables Collection</param>
-        public XaVariablesEnumerator(IVDVariables ivdvariablesCollection)
+        /// <param name="vdVariables">Original Variables Collection</param>
+        public XaVariablesEnumerator(IVDVariables vdVariables)
         {
-            CollectionEnumerator = ivdvariablesCollection.GetEnumerator();
+            CollectionEnumerator = vdVariables.GetEnumerator();
         }
 
         #endregion Constructors
