@@ -148,86 +148,97 @@ namespace torneTec.VariablesManagementLibrary
         protected void ReloadVariableDescription(VariableDescriptionFileWatcher variableDescriptionFileWatcher, bool downloadApplicationImage, bool forceOfflineMode)
         {
             variableDescriptionFileWatcher.Stop();
-            foreach (IVDVariableDescription variableDescription in variableDescriptionFileWatcher.VariableDescriptions)
+            try
             {
-                IVDRelatedFile variableDescriptionMainFile =
-                    VarDescHelper.Instance.GetMainRelatedFile(variableDescription);
-
-                if (variableDescriptionMainFile != null)
+                foreach (IVDVariableDescription variableDescription in variableDescriptionFileWatcher.VariableDescriptions)
                 {
-                    ErrorServicesHelper errorHelper = new ErrorServicesHelper(Messages.IDS_I_CHANGED_VARIABLEDESCRIPTION_DETECTED,
-                        DsUserErrorTypeConstant.DsInformation, DsUserInterfaceTypeConstant.DsLog, variableDescription.Information.Name);
+                    IVDRelatedFile variableDescriptionMainFile =
+                        VarDescHelper.Instance.GetMainRelatedFile(variableDescription);
 
-                    // If a variable description is updated then the variablesmanagementapplication should automated
-                    var isAutomated = AutomationFlag.IsAutomated;
-                    try
+                    if (variableDescriptionMainFile != null)
                     {
-                        if (UserDataManagerHelper.Instance.VariablesManagementProperties.RebuildVariableDescriptionAction == RebuildVariableDescriptionActionEnum.RELOAD_VARIABLE_DESCRIPTION && !isAutomated)
+                        ErrorServicesHelper errorHelper = new ErrorServicesHelper(Messages.IDS_I_CHANGED_VARIABLEDESCRIPTION_DETECTED,
+                            DsUserErrorTypeConstant.DsInformation, DsUserInterfaceTypeConstant.DsLog, variableDescription.Information.Name);
+
+                        // If a variable description is updated then the variablesmanagementapplication should automated
+                        var isAutomated = AutomationFlag.IsAutomated;
+                        try
                         {
-                            AutomationFlag.IsAutomated = true;
-                        }
-                        if (File.Exists(variableDescriptionMainFile.FilePathName))
-                        {
-                            if (!GlobalStateManagerHelper.Instance.IsOnline || (GlobalStateManagerHelper.Instance.IsOnline && (forceOfflineMode == true)))
+                            if (UserDataManagerHelper.Instance.VariablesManagementProperties.RebuildVariableDescriptionAction == RebuildVariableDescriptionActionEnum.RELOAD_VARIABLE_DESCRIPTION && !isAutomated)
                             {
-                                bool reloadVarDesc = true;
-                                if (GlobalStateManagerHelper.Instance.IsOnline)
+                                AutomationFlag.IsAutomated = true;
+                            }
+                            if (File.Exists(variableDescriptionMainFile.FilePathName))
+                            {
+                                if (!GlobalStateManagerHelper.Instance.IsOnline || (GlobalStateManagerHelper.Instance.IsOnline && (forceOfflineMode == true)))
                                 {
-                                    reloadVarDesc = GlobalStateManagerHelper.Instance.ForceOfflineMode();
+                                    bool reloadVarDesc = true;
+                                    if (GlobalStateManagerHelper.Instance.IsOnline)
+                                    {
+                                        reloadVarDesc = GlobalStateManagerHelper.Instance.ForceOfflineMode();
+                                        if (reloadVarDesc)
+                                        {
+                                            errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FORCE_OFFLINE_MODE_SUCCEEDED,
+                                                DsUserErrorTypeConstant.DsInformation, DsUserInterfaceTypeConstant.DsLog);
+                                        }
+                                    }
                                     if (reloadVarDesc)
                                     {
-                                        errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FORCE_OFFLINE_MODE_SUCCEEDED,
-                                            DsUserErrorTypeConstant.DsInformation, DsUserInterfaceTypeConstant.DsLog);
-                                    }
-                                }
-                                if (reloadVarDesc)
-                                {
-                                    string varDescName = variableDescription.Information.Name;
+                                        string varDescName = variableDescription.Information.Name;
 
-                                    string platformName = VarDescHelper.Instance.GetPlatformName(variableDescription);
-                                    if (VariableSelectionControlHelper.ReloadVariableDescriptionNet(variableDescription, platformName))
-                                    {
-                                        errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_RELOAD_SUCCEEDED,
-                                            DsUserErrorTypeConstant.DsInformation, DsUserInterfaceTypeConstant.DsLog);
-
-                                        if (downloadApplicationImage)
+                                        string platformName = VarDescHelper.Instance.GetPlatformName(variableDescription);
+                                        if (VariableSelectionControlHelper.ReloadVariableDescriptionNet(variableDescription, platformName))
                                         {
-                                            // Update VariableDescription
-                                            IVDVariableDescription newVariableDescription = VarDescHelper.Instance.GetVariableDescriptionByName(varDescName);
+                                            errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_RELOAD_SUCCEEDED,
+                                                DsUserErrorTypeConstant.DsInformation, DsUserInterfaceTypeConstant.DsLog);
 
-                                            // download application image
-                                            IExperimentPlatformAccess experimentPlatformAccess = ServiceAccess.GetService<IExperimentPlatformAccess>();
-                                            IPlatformObject platformObject = experimentPlatformAccess.GetPlatform(platformName);
-                                            string poname = platformObject.PoName;
-
-                                            IPlatformManagementAccess pmAccess = ServiceAccess.GetService<IPlatformManagementAccess>();
-                                            IRTApplicationSupportingPlatform platformSupportingRtApp = pmAccess.RegisteredPlatforms[poname] as IRTApplicationSupportingPlatform;
-                                            if (platformSupportingRtApp != null)
+                                            if (downloadApplicationImage)
                                             {
-                                                // Get main realted file
-                                                IVDRelatedFile mainRelatedFile = VarDescHelper.Instance.GetMainRelatedFile(newVariableDescription);
+                                                // Update VariableDescription
+                                                IVDVariableDescription newVariableDescription = VarDescHelper.Instance.GetVariableDescriptionByName(varDescName);
 
-                                                if (mainRelatedFile != null && File.Exists(mainRelatedFile.FilePathName))
+                                                // download application image
+                                                IExperimentPlatformAccess experimentPlatformAccess = ServiceAccess.GetService<IExperimentPlatformAccess>();
+                                                IPlatformObject platformObject = experimentPlatformAccess.GetPlatform(platformName);
+                                                string poname = platformObject.PoName;
+
+                                                IPlatformManagementAccess pmAccess = ServiceAccess.GetService<IPlatformManagementAccess>();
+                                                IRTApplicationSupportingPlatform platformSupportingRtApp = pmAccess.RegisteredPlatforms[poname] as IRTApplicationSupportingPlatform;
+                                                if (platformSupportingRtApp != null)
                                                 {
-                                                    IRealTimeApplication realTimeApplication = platformSupportingRtApp.LoadRTApplication(mainRelatedFile.FilePathName,
-                                                        LoadOption.DownloadSegments_DataType | LoadOption.DownloadSegments_Ecc | LoadOption.DownloadSegments_Code);
-                                                    if (realTimeApplication != null)
+                                                    // Get main realted file
+                                                    IVDRelatedFile mainRelatedFile = VarDescHelper.Instance.GetMainRelatedFile(newVariableDescription);
+
+                                                    if (mainRelatedFile != null && File.Exists(mainRelatedFile.FilePathName))
                                                     {
-                                                        errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_DOWNLOAD_SUCCEEDED,
-                                                            DsUserErrorTypeConstant.DsInformation, DsUserInterfaceTypeConstant.DsLog, realTimeApplication.FullPath, realTimeApplication.Name, realTimeApplication.BuildDateTime);
-                                                    }
-                                                    else
-                                                    {
-                                                        errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_DOWNLOAD_FAILED,
-                                                            DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, mainRelatedFile.FilePathName);
+                                                        IRealTimeApplication realTimeApplication = platformSupportingRtApp.LoadRTApplication(mainRelatedFile.FilePathName,
+                                                            LoadOption.DownloadSegments_DataType | LoadOption.DownloadSegments_Ecc | LoadOption.DownloadSegments_Code);
+                                                        if (realTimeApplication != null)
+                                                        {
+                                                            errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_DOWNLOAD_SUCCEEDED,
+                                                                DsUserErrorTypeConstant.DsInformation, DsUserInterfaceTypeConstant.DsLog, realTimeApplication.FullPath, realTimeApplication.Name, realTimeApplication.BuildDateTime);
+                                                        }
+                                                        else
+                                                        {
+                                                            errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_DOWNLOAD_FAILED,
+                                                                DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, mainRelatedFile.FilePathName);
+                                                        }
                                                     }
                                                 }
                                             }
                                         }
+                                        else
+                                        {
+                                            errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_RELOAD_FAILED,
+                                                DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog);
+                                        }
                                     }
                                     else
                                     {
-                                        errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_RELOAD_FAILED,
+                                        errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FAILED,
+                                            DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, variableDescription.Information.Name);
+
+                                        errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FORCE_OFFLINE_MODE_FAILED,
                                             DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog);
                                     }
                                 }
@@ -236,7 +247,7 @@ namespace torneTec.VariablesManagementLibrary
                                     errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FAILED,
                                         DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, variableDescription.Information.Name);
 
-                                    errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FORCE_OFFLINE_MODE_FAILED,
+                                    errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FORCE_OFFLINE_MODE_NOT_POSSIBLE,
                                         DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog);
                                 }
                             }
@@ -245,29 +256,24 @@ namespace torneTec.VariablesManagementLibrary
                                 errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FAILED,
                                     DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, variableDescription.Information.Name);
 
-                                errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FORCE_OFFLINE_MODE_NOT_POSSIBLE,
-                                    DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog);
+
+                                errorHelper.AddSubMessage(Messages.IDS_E_FILE_NOT_EXISTS,
+                                    DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, variableDescriptionMainFile.FilePathName);
                             }
                         }
-                        else
+                        finally
                         {
-                            errorHelper.AddSubMessage(Messages.IDS_E_REBUILD_VARIABLE_DESCRIPTION_ACTION_FAILED,
-                                DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, variableDescription.Information.Name);
+                            AutomationFlag.IsAutomated = isAutomated;
 
-
-                            errorHelper.AddSubMessage(Messages.IDS_E_FILE_NOT_EXISTS,
-                                DsUserErrorTypeConstant.DsError, DsUserInterfaceTypeConstant.DsLog, variableDescriptionMainFile.FilePathName);
+                            errorHelper.ShowMessage();
                         }
-                    }
-                    finally
-                    {
-                        AutomationFlag.IsAutomated = isAutomated;
-
-                        errorHelper.ShowMessage();
                     }
                 }
             }
-            variableDescriptionFileWatcher.Start();
+            finally
+            {
+                variableDescriptionFileWatcher.Start();
+            }
         }
 
         protected void CreateQuestionPropertyPage(VariableDescriptionFileWatcher variableDescriptionFileWatcher)
@@ -310,7 +316,7 @@ namespace torneTec.VariablesManagementLibrary
             {
                 // Disable question when reload var desc.
                 rebuildVariableDescriptionActionPage.buttonYes.Tag = null;
-                rebuildVariableDescriptionActionPage.Visibility = System.Windows.Visibility.Hidden;
+                rebuildVariableDescriptionActionPage.Close();
                 
                 rebuildVariableDescriptionActionPage.buttonYes.Click -= ButtonYesOnClick;
                 rebuildVariableDescriptionActionPage.buttonNo.Click -= ButtonNoOnClick;

@@ -4,9 +4,12 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 
 using torneTec.Common.BasicVarDesc;
+using torneTec.CmnDSErrorServicesInterfacesLib;
 using torneTec.ProjectExperimentInternalLib5;
 using torneTec.Visualization;
 using torneTec.Visualization.PropertyGrid;
+using torneTec.VariablesManagement;
+using torneTec.VariablesManagementLibrary.Helpers;
 
 namespace torneTec.VariablesManagementLibrary
 {
@@ -277,8 +280,10 @@ namespace torneTec.VariablesManagementLibrary
                         VariableDescription.Information.EPROMIdentifier = value;
                     }
                 }
-                catch (Exception)
+                catch (Exception exception)
                 {
+                    ErrorServicesHelper helper = new ErrorServicesHelper(Messages.IDS_T_STRING, DsUserErrorTypeConstant.DsUserErrorTypeError, DsUserInterfaceTypeConstant.DsUserInterfaceTypeBasicMsgBox, exception.Message);
+                    helper.ShowMessage();
                 }
             }
         }
@@ -309,8 +314,10 @@ namespace torneTec.VariablesManagementLibrary
                         VariableDescription.Information.EPROMIdentifierAddress = value;
                     }
                 }
-                catch (Exception)
+                catch (Exception exception)
                 {
+                    ErrorServicesHelper helper = new ErrorServicesHelper(Messages.IDS_T_STRING, DsUserErrorTypeConstant.DsUserErrorTypeError, DsUserInterfaceTypeConstant.DsUserInterfaceTypeBasicMsgBox, exception.Message);
+                    helper.ShowMessage();
                 }
             }
         }

@@ -345,10 +345,9 @@ namespace torneTec.VariablesManagementLibrary.Automation
                             destinationValueStore.Value = outVal;
                             return;
                         }
-
-                    throw new ServiceException(Properties.Resources.ToolautomationErrorIncorrectDataFormat);
                 }
             }
+            throw new ServiceException(Properties.Resources.ToolautomationErrorIncorrectDataFormat);
         }
 
         IXaMatrixVariable IXaMapVariable.FunctionValues

@@ -42,6 +42,7 @@ namespace torneTec.VariablesManagementLibrary.Helpers
         {
             if (errorInfo != null)
             {
+                (errorInfo as IDsUserMessageInfo).UIType = interfaceType;
                 errorInfo.MessageID = messageID;
                 errorInfo.ModuleName = moduleName;
                 errorInfo.ErrorType = errorType;

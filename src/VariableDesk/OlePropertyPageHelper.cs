@@ -89,6 +89,7 @@ namespace VariableDesk
                         }
                     }
                 }
+                Marshal.FreeCoTaskMem(cauuid.Elems);
             }
         }
 

@@ -76,21 +76,21 @@ namespace torneTec.VariablesManagementLibrary.VariableServices
                     try
                     {
                         System.IO.File.Copy(sOriginalFile, sDestinationFile, true);
+                        // Make it writable
+                        FileAttributes attribs = System.IO.File.GetAttributes(sDestinationFile);
+                        if ((attribs & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+                        {
+                            attribs &= ~FileAttributes.ReadOnly;
+                            System.IO.File.SetAttributes(sDestinationFile, attribs);
+                        }                    
+                        ErrorServicesHelper helper2 = new ErrorServicesHelper(Messages.IDS_T_COPIEDFILE, DsUserErrorTypeConstant.dsUserErrorWarning, DsUserInterfaceTypeConstant.dsUserInterfaceTextMessages, sOriginalFile, sDestinationFile);
+                        helper2.ShowMessage();
                     }
                     catch (Exception)
                     {
                         ErrorServicesHelper helper = new ErrorServicesHelper(Messages.IDS_COULDNOTCOPY, DsUserErrorTypeConstant.dsUserErrorIgnoreRetry, DsUserInterfaceTypeConstant.dsUserInterfaceModal, sOriginalFile, sDestinationFile);
                         helper.ShowMessage();
                     }
-                    // Make it writable
-                    FileAttributes attribs = System.IO.File.GetAttributes(sDestinationFile);
-                    if ((attribs & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
-                    {
-                        attribs &= ~FileAttributes.ReadOnly;
-                        System.IO.File.SetAttributes(sDestinationFile, attribs);
-                    }                    
-                    ErrorServicesHelper helper2 = new ErrorServicesHelper(Messages.IDS_T_COPIEDFILE, DsUserErrorTypeConstant.dsUserErrorWarning, DsUserInterfaceTypeConstant.dsUserInterfaceTextMessages, sOriginalFile, sDestinationFile);
-                    helper2.ShowMessage();
                 }
                 else
                 {

@@ -229,6 +229,11 @@ namespace torneTec.COORDINAOTRINTERFACESLib2
                     : new ValueStore(map.XAxis.MaximumNumberOfAxisPoints, map.YAxis.MaximumNumberOfAxisPoints));
                 store.ValueStores = subStores;
             }
+            if (map != null)
+            {
+                // A map's own value: x axis, y axis, function values and the two axis sizes.
+                store.Value = new object[5];
+            }
             valueStore = store;
         }
     }

@@ -176,7 +176,10 @@ namespace torneTec.VariablesManagementLibrary.Tests
             Assert.Equal("Variable value store is not in online mode.", Assert.Throws<ServiceException>(() => idle.ValueConverted = 1.0).Message);
             ((Device)host.Devices.QueryDeviceInterface("ECU1")).State = Device.StateOnline;
             Assert.Equal("License not found.", Assert.Throws<ServiceException>(() => idle.ValueConverted = 1.0).Message);
-            IXaMatrixVariable fuel = ((IXaMapVariable)variables.Item("mFuel")).FunctionValues;
+            IXaMapVariable map = (IXaMapVariable)variables.Item("mFuel");
+            Assert.Equal("License not found.", Assert.Throws<ServiceException>(() => map.ValueConverted = new object[] { new object[8], new object[5], new object[8, 5] }).Message);
+            Assert.Equal("array data format not compatible with variable.", Assert.Throws<ServiceException>(() => map.ValueConverted = 1.0).Message);
+            IXaMatrixVariable fuel = map.FunctionValues;
             Assert.Equal("License not found.", Assert.Throws<ServiceException>(() => ((IXaCurveVariable)variables.Item("cIgnition")).FunctionValues.ValueConverted = new object[6]).Message);
             Assert.Equal("License not found.", Assert.Throws<ServiceException>(() => fuel.ValueConverted = new object[8, 5]).Message);
             Assert.Equal("Incompatible data type.", Assert.Throws<ServiceException>(() => fuel.ValueConverted = new object[5, 8]).Message);

@@ -129,6 +129,26 @@ namespace torneTec.VariablesManagementLibrary.Tests
         }
 
         [Fact]
+        public void LoadingADescriptionWhoseFileWasMovedAwayShowsMessage31AndNoCopiedMessage()
+        {
+            string folder = HostProcess.NewFolder();
+            string source = Path.Combine(HostProcess.NewFolder(), "engine.a2l");
+            File.Copy(HostProcess.DataFile("engine.a2l"), source);
+            HostProgram first = HostProcess.Start(folder);
+            first.VariablesManagement.VariableDescriptions.Import(source);
+            first.VariablesManagement.Save();
+            File.Delete(source);
+
+            HostProgram host = HostProcess.Start(folder);
+            host.RestoreDatabaseItem();
+            host.FireProject(UpdateReason.Load);
+
+            Assert.Contains(UserErrorMessageFactoryClass.ShownMessages, m => m.MessageID == 31);
+            Assert.DoesNotContain(UserErrorMessageFactoryClass.ShownMessages, m => m.MessageID == 70);
+            Assert.Equal(1, host.VariablesManagement.VariableDescriptions.Count);
+        }
+
+        [Fact]
         public void LoadingAProjectRelinksThePlatformItemsOfItsDescriptions()
         {
             HostProgram host = HostProcess.Start(HostProcess.NewFolder(), "ECU1");
